@@ -2,10 +2,6 @@ using System.Windows.Forms;
 
 using Teigha;
 using Teigha.TD;
-using Teigha.DatabaseServices;
-using Teigha.GraphicsInterface;
-using Teigha.Colors;
-using Teigha.Geometry;
 
 namespace RENSANOR
 {

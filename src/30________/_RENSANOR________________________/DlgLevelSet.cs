@@ -7,9 +7,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 
 using Assist;
 using YC.Revit;

@@ -7,7 +7,6 @@ using System.Drawing.Text;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using YCLIB.ControlExtension;
 using YCCodeBase.Math;
 using YCRevitCode.ElementSearchUtility;
 using YCCodeBase.CommonUtility;

@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Selection;
-using Autodesk.Revit.Attributes;
 using YC.Revit.RevitExtension;
 using System.Drawing.Drawing2D;
 using Point = System.Drawing.Point;

@@ -12,12 +12,6 @@ using YCCodeBase.StringUtility.FuzzySearchSuite;
 using YCLIB;
 using YCRGeometry;
 using YCRevitCode;
-using YCRevitCode.TransactionWork;
-using YCRGeometry.GeoModel2D;
-using YCRGeometry.GeoModel2D.Threads;
-using YCRGeometry.GeoModel3D.Threads;
-using YCRGeometry.GeometryExtension;
-using YCRGeometry.ModelSimplifyProcess;
 
 // ReSharper disable ShadowingVariable
 
