@@ -25,7 +25,8 @@ namespace RENSANOR
                     }
                     // 每次运行都重新加载图纸
                     DWG2RevitLevelConfigForm.b = false;
-                    using (DWG2RevitLevelConfigForm dlg = new DWG2RevitLevelConfigForm(commandData, dlgOpen.FileName))
+                    // 窗口按“\”拆分图纸路径
+                    using (DWG2RevitLevelConfigForm dlg = new DWG2RevitLevelConfigForm(commandData, dlgOpen.FileName.Replace('/', '\\')))
                     {
                         dlg.ShowDialog();
                     }
