@@ -9,7 +9,7 @@ using Autodesk.Revit.UI;
 
 namespace RevitHost
 {
-    static class Program
+    public static class Program
     {
         [STAThread]
         static int Main(string[] args)
@@ -19,6 +19,34 @@ namespace RevitHost
             string strFolder = Path.GetDirectoryName(Path.GetFullPath(strDwg));
             Directory.SetCurrentDirectory(strFolder);
 
+            ExternalCommandData data = NewDocument();
+            Document doc = data.Application.ActiveUIDocument.Document;
+
+            string strMessage = "";
+            Result result = new RENSANOR.DWG2RevitLevelConfigCmd().Execute(data, ref strMessage, new ElementSet());
+            Console.WriteLine("Result: " + result);
+
+            foreach (Level lvl in new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation))
+            {
+                Console.WriteLine("Level {0}: {1} mm, {2}", lvl.Name, Math.Round(lvl.Elevation * 304.8, 1), doc.GetElement(lvl.GetTypeId()).Name);
+            }
+            foreach (ViewPlan plan in new FilteredElementCollector(doc).OfClass(typeof(ViewPlan)))
+            {
+                Console.WriteLine("Floor plan {0} (level {1}, {2})", plan.Name, plan.GenLevel.Name, plan.LookupParameter("视图分类-子").AsString());
+            }
+            foreach (ImportInstance link in new FilteredElementCollector(doc).OfClass(typeof(ImportInstance)))
+            {
+                XYZ pos = link.GetTransform().Origin;
+                Console.WriteLine("Linked {0} in {1} at ({2:0.###}, {3:0.###}, {4:0.###}) ft", link.Category.Name, doc.GetElement(link.OwnerViewId).Name, pos.X, pos.Y, pos.Z);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// 搭建示例文档：标头类型上标头、下标头、正负零标高；楼层1F、2F、3F及出图的RF，每层一个平面视图；第一个平面为当前视图。
+        /// </summary>
+        public static ExternalCommandData NewDocument()
+        {
             Document doc = new Document();
             doc.AddProjectParameter("视图分类-父", BuiltInCategory.OST_Views);
             doc.AddProjectParameter("视图分类-子", BuiltInCategory.OST_Views);
@@ -37,26 +65,7 @@ namespace RevitHost
                 planFirst = planFirst ?? plan;
             }
             UIDocument uidoc = new UIDocument(doc) { ActiveView = planFirst };
-            UIApplication uiapp = new UIApplication(new Application()) { ActiveUIDocument = uidoc };
-
-            string strMessage = "";
-            Result result = new RENSANOR.DWG2RevitLevelConfigCmd().Execute(new ExternalCommandData(uiapp), ref strMessage, new ElementSet());
-            Console.WriteLine("Result: " + result);
-
-            foreach (Level lvl in new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation))
-            {
-                Console.WriteLine("Level {0}: {1} mm, {2}", lvl.Name, Math.Round(lvl.Elevation * 304.8, 1), doc.GetElement(lvl.GetTypeId()).Name);
-            }
-            foreach (ViewPlan plan in new FilteredElementCollector(doc).OfClass(typeof(ViewPlan)))
-            {
-                Console.WriteLine("Floor plan {0} (level {1}, {2})", plan.Name, plan.GenLevel.Name, plan.LookupParameter("视图分类-子").AsString());
-            }
-            foreach (ImportInstance link in new FilteredElementCollector(doc).OfClass(typeof(ImportInstance)))
-            {
-                XYZ pos = link.GetTransform().Origin;
-                Console.WriteLine("Linked {0} in {1} at ({2:0.###}, {3:0.###}, {4:0.###}) ft", link.Category.Name, doc.GetElement(link.OwnerViewId).Name, pos.X, pos.Y, pos.Z);
-            }
-            return 0;
+            return new ExternalCommandData(new UIApplication(new Application()) { ActiveUIDocument = uidoc });
         }
     }
 }

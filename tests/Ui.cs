@@ -143,29 +143,11 @@ namespace RENSANOR.Tests
         }
 
         /// <summary>
-        /// 搭建示例文档：标头类型、1F/2F/3F及出图的RF楼层，每层一个平面视图；第一个平面为当前视图。
+        /// 示例宿主搭建的文档（example/Program.cs）。
         /// </summary>
         public static ExternalCommandData NewDocument()
         {
-            Document doc = new Document();
-            doc.AddProjectParameter("视图分类-父", BuiltInCategory.OST_Views);
-            doc.AddProjectParameter("视图分类-子", BuiltInCategory.OST_Views);
-            LevelType typeUp = LevelType.Create(doc, "上标头");
-            LevelType.Create(doc, "下标头");
-            LevelType typeZero = LevelType.Create(doc, "正负零标高");
-            ViewPlan planFirst = null;
-            foreach (var level in new[] { ("1F", 0.0, "01建筑"), ("2F", 3000.0, "01建筑"), ("3F", 6000.0, "01建筑"), ("RF", 9000.0, "02出图") })
-            {
-                Level lvl = Level.Create(doc, level.Item2 / 304.8);
-                lvl.Name = level.Item1;
-                lvl.ChangeTypeId(level.Item2 == 0 ? typeZero.Id : typeUp.Id);
-                ViewPlan plan = ViewPlan.Create(doc, lvl.Id);
-                plan.LookupParameter("视图分类-父").Set("建筑");
-                plan.LookupParameter("视图分类-子").Set(level.Item3);
-                planFirst = planFirst ?? plan;
-            }
-            UIDocument uidoc = new UIDocument(doc) { ActiveView = planFirst };
-            return new ExternalCommandData(new UIApplication(new Autodesk.Revit.ApplicationServices.Application()) { ActiveUIDocument = uidoc });
+            return RevitHost.Program.NewDocument();
         }
 
         public static string SamplePath
