@@ -310,7 +310,7 @@ namespace RENSANOR
                     Parameter param = list.GetParameter("视图分类-子");
                     if (param == null) { continue; }
                     string strValue = param.AsString();
-                    if (strValue.CompareTo("02出图") == 0)
+                    if (strValue == "02出图")
                     {
                         lstView.RemoveAt(i);
                         i--;
@@ -1045,7 +1045,7 @@ namespace RENSANOR
         {
             if (e.KeyChar == 27)  //ESC==27。仅限于窗体Keypreview==true的模式下才起作用。
             {
-                this.Close();
+                this.btnCancel_Click(sender, e);
             }
         }
 
@@ -1164,7 +1164,7 @@ namespace RENSANOR
             else if (e.KeyCode == Keys.Escape)
             {
                 this.tbxEditDrawingName.Visible = false;
-                e.Handled = true;
+                e.SuppressKeyPress = true;
             }
         }
 
