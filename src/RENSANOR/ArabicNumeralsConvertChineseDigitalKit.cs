@@ -77,12 +77,16 @@ namespace RENSANOR
         }
 
         /// <summary>
-        /// 中文数字转阿拉伯数字，如"十二"→12，"二十一"→21
+        /// 中文数字转阿拉伯数字，如"十二"→12，"二十一"→21，"负二"→-2
         /// </summary>
         /// <param name="strChinese">中文数字（零一二三四五六七八九十百千万亿）</param>
         /// <returns>数值</returns>
         public static long ChnToNum(string strChinese)
         {
+            if (strChinese.StartsWith("负"))
+            {
+                return -ChnToNum(strChinese.Substring(1));
+            }
             long lTotal = 0;
             long lSection = 0;
             long lNumber = 0;

@@ -469,7 +469,7 @@ namespace RENSANOR
         //应用
         private void btnApply_Click(object sender, EventArgs e)
         {
-            if (!Assist.StringUtil.isNumberic2(tbHeight.Text))
+            if (!tbHeight.ReadOnly && !Assist.StringUtil.isNumberic2(tbHeight.Text))
             {
                 ycl.YCMessageBox.Show("楼层高度只能是正实数！");
                 tbHeight.Focus();
@@ -577,9 +577,9 @@ namespace RENSANOR
                 if (result == DialogResult.OK)
                 {
                     int orignalCurIndex = index;
-                    if (orignalCurIndex == 0)
-                    {//插入的位置在首层，那么需要调整首层(原首层)的高度数据！新增楼层的最上一层的层高才是首层！
-                        LevelsDataSource curDs = systemLevelsDatum.ElementAt(0);
+                    double dCurHeight = systemLevelsDatum.ElementAt(index).LevelHeight;
+                    {//插入位置的楼层层高改为新增楼层的层高，其原层高归新增楼层的最上一层（在首层插入时为0）！
+                        LevelsDataSource curDs = systemLevelsDatum.ElementAt(index);
                         curDs.LevelHeight = dlgMultAdd.newLevelsDatum.ElementAt(0).LevelHeight;
                     }
 
@@ -605,10 +605,9 @@ namespace RENSANOR
                         }
 
                     }
-                    if (orignalCurIndex == 0)
                     {//跟上句一致的理由
-                        LevelsDataSource curDs = systemLevelsDatum.ElementAt(0);
-                        curDs.LevelHeight = 0;
+                        LevelsDataSource curDs = systemLevelsDatum.ElementAt(orignalCurIndex);
+                        curDs.LevelHeight = dCurHeight;
                     }
                     //刷新楼层列表界面
                     RefreshLevelListView();
