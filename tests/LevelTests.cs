@@ -18,14 +18,16 @@ namespace RENSANOR.Tests
             {
                 ExternalCommandData data = Ui.NewDocument();
                 Document doc = data.Application.ActiveUIDocument.Document;
-                List<string> lstFloors = null;
+                List<string> lstFloors = null, lstPaired = null;
                 string strTable = null, strPreview = null;
                 int nCurves = 0;
                 // 楼层设置按钮隐藏，由拆分窗口的处理函数打开；模态窗体里的操作延后到回答之后执行
                 Ui.Answer(Ui.ChooseFile(Ui.SamplePath), Ui.Click("Yes"), Ui.On<DWG2RevitLevelConfigForm>(f => f.BeginInvoke((Action)(() =>
                 {
+                    Ui.Drag(f, 0, 1);   // 一层平面图配给2F，刷新后仍配着
                     Call(f, "btnFloorSetting_Click");
-                    lstFloors = Ui.Field<ListView>(f, "lvwFloorAndDrawing").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToList();
+                    lstFloors = Ui.Field<ListView>(f, "lvwFloorAndDrawing").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + i.SubItems[2].Text).ToList();
+                    lstPaired = Ui.Field<List<ViewBindingDWG>>(f, "m_lstView").Select(v => v.m_viewImpDWGInfo == null ? "" : v.m_viewImpDWGInfo.m_strDWGName).ToList();
                     f.Close();
                 }))), Ui.On<DlgLevelSet>(d => d.BeginInvoke((Action)(() =>
                 {
@@ -56,7 +58,8 @@ namespace RENSANOR.Tests
                 Assert.Equal("1F 2F RF 楼层4F 楼层3F", string.Join(" ", lstPlan.Select(p => p.Name)));
                 Assert.All(lstPlan, p => Assert.Equal(p.Name, p.GenLevel.Name));
                 Assert.Equal("建筑", lstPlan.Last().LookupParameter("视图分类-父").AsString());
-                Assert.Equal(new[] { "楼层4F", "楼层3F", "2F", "1F" }, lstFloors);
+                Assert.Equal(new[] { "楼层4F", "楼层3F", "2F一层平面图", "1F" }, lstFloors);
+                Assert.Equal(new[] { "", "", "一层平面图", "" }, lstPaired);
             });
         }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -133,6 +135,27 @@ namespace RENSANOR.Tests
         public static T Field<T>(object obj, string strName)
         {
             return (T)obj.GetType().GetField(strName, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).GetValue(obj);
+        }
+
+        /// <summary>调用控件受保护的On...方法，引发其事件。</summary>
+        public static void Raise(Control control, string strMethod, EventArgs e)
+        {
+            control.GetType().GetMethod(strMethod, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
+        /// <summary>把第nSheet张图纸从图纸列表拖到第nFloor个楼层上。</summary>
+        public static void Drag(DWG2RevitLevelConfigForm form, int nSheet, int nFloor)
+        {
+            ListView lvwSheets = Ui.Field<ListView>(form, "lvwDrawingList");
+            ListView lvwFloors = Ui.Field<ListView>(form, "lvwFloorAndDrawing");
+            lvwSheets.Items[nSheet].Selected = true;
+            Type type = typeof(DWG2RevitLevelConfigForm).GetNestedType("DragDropItemData", BindingFlags.NonPublic);
+            Rectangle rec = lvwFloors.Items[nFloor].Bounds;
+            Point pnt = lvwFloors.PointToScreen(new Point(rec.Left + rec.Width / 2, rec.Top + rec.Height / 2));
+            DragEventArgs e = new DragEventArgs(new DataObject(type.ToString(), Activator.CreateInstance(type, lvwSheets.Items[nSheet])), 0, pnt.X, pnt.Y, DragDropEffects.Move, DragDropEffects.None);
+            Raise(lvwFloors, "OnDragOver", e);
+            Assert.Equal(DragDropEffects.Move, e.Effect);
+            Raise(lvwFloors, "OnDragDrop", e);
         }
 
         /// <summary>处理界面消息直到条件成立。</summary>

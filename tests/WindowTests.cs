@@ -37,14 +37,14 @@ namespace RENSANOR.Tests
                 // 在下方全图中左键点第二张图纸
                 OdGePoint3d pntCenter = Center(Sheets(form)[1]);
                 OdGePoint3d pntDevice = viewAll._hDevice.viewAt(0).worldToDeviceMatrix() * pntCenter;
-                Raise(viewAll, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, (int)pntDevice.x, (int)pntDevice.y, 0));
+                Ui.Raise(viewAll, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, (int)pntDevice.x, (int)pntDevice.y, 0));
                 Application.DoEvents();
                 Assert.True(lvwSheets.Items[1].Selected);
                 AssertPreview(form, 1);
 
                 // 滚轮放大一步，光标下的点不动
                 double dWidth = viewAll._hDevice.viewAt(0).fieldWidth();
-                Raise(viewAll, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, (int)pntDevice.x, (int)pntDevice.y, 120));
+                Ui.Raise(viewAll, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, (int)pntDevice.x, (int)pntDevice.y, 120));
                 OdGePoint3d pntAfter = viewAll.getWorldCoordinateByScreen(new OdGePoint2d((int)pntDevice.x, (int)pntDevice.y));
                 Assert.Equal(dWidth / 1.11, viewAll._hDevice.viewAt(0).fieldWidth(), 3);
                 Assert.True(pntAfter.distanceTo(pntCenter) < dWidth / viewAll.ClientSize.Width, "光标下的点移动了");
@@ -59,11 +59,11 @@ namespace RENSANOR.Tests
                 ListView lvwSheets = Ui.Field<ListView>(form, "lvwDrawingList");
                 ListView lvwFloors = Ui.Field<ListView>(form, "lvwFloorAndDrawing");
                 TextBox tbxName = Ui.Field<TextBox>(form, "tbxEditDrawingName");
-                Drag(form, 1, 1);
+                Ui.Drag(form, 1, 1);
 
                 Assert.True(StartRename(form, 1, "标准层平面图"));
                 Assert.Equal("二层平面图", Ui.Field<ListViewItem>(form, "m_lviDoubleSelect").SubItems[1].Text);
-                Raise(tbxName, "OnKeyDown", new KeyEventArgs(Keys.Escape));
+                Ui.Raise(tbxName, "OnKeyDown", new KeyEventArgs(Keys.Escape));
                 Assert.False(tbxName.Visible);
                 Assert.Equal("二层平面图", lvwSheets.Items[1].SubItems[1].Text);
 
@@ -93,8 +93,8 @@ namespace RENSANOR.Tests
                 // 1F 在“建筑”组，其余在“建筑01建筑”组，RF 出图
                 Assert.Equal(new[] { "1F", "3F", "2F" }, lvwFloors.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
 
-                Drag(form, 0, 0);
-                Drag(form, 1, 2);
+                Ui.Drag(form, 0, 0);
+                Ui.Drag(form, 1, 2);
                 Assert.Equal(new[] { "一层平面图", "", "二层平面图" }, lvwFloors.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text));
                 Assert.Same(Sheets(form)[1], Floors()[2].m_viewImpDWGInfo);
                 Assert.Equal("2F", Floors()[2].m_view.GenLevel.Name);
@@ -124,8 +124,8 @@ namespace RENSANOR.Tests
             WithWindow((form, doc) =>
             {
                 Rename(form, 0, "一层/平面图");
-                Drag(form, 0, 2);
-                Drag(form, 2, 0);
+                Ui.Drag(form, 0, 2);
+                Ui.Drag(form, 2, 0);
                 string strTemp = Ui.Field<string>(form, "m_strAimSaveFilePath");
                 Ui.Answer(ChooseFolder(strFolder));
                 Ui.Field<Button>(form, "btnOK").PerformClick();
@@ -158,14 +158,14 @@ namespace RENSANOR.Tests
             {
                 string strTemp = Ui.Field<string>(form, "m_strAimSaveFilePath").Replace('\\', '/');
                 // 确定后不选文件夹：窗口留着，什么也不链接
-                Drag(form, 0, 0);
+                Ui.Drag(form, 0, 0);
                 Ui.Answer(Ui.Click("Cancel"));
                 Ui.Field<Button>(form, "btnOK").PerformClick();
                 Assert.True(form.Visible);
                 Assert.True(Directory.Exists(strTemp));
                 if (strHow == "Esc")
                 {
-                    Raise(form, "OnKeyPress", new KeyPressEventArgs((char)27));
+                    Ui.Raise(form, "OnKeyPress", new KeyPressEventArgs((char)27));
                 }
                 else
                 {
@@ -245,20 +245,14 @@ namespace RENSANOR.Tests
             Assert.True(pntMin.distanceTo(new OdGePoint3d(info.m_ArPoint3d[0].x + 2500, info.m_ArPoint3d[0].y + 2500, 0)) < 1, "红框不是所选图纸的图框");
         }
 
-        /// <summary>调用控件受保护的On...方法，引发其事件。</summary>
-        private static void Raise(Control control, string strMethod, EventArgs e)
-        {
-            control.GetType().GetMethod(strMethod, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
-        }
-
         /// <summary>双击图纸名称开始编辑并输入新名字。</summary>
         private static bool StartRename(DWG2RevitLevelConfigForm form, int nSheet, string strName)
         {
             ListView lvwSheets = Ui.Field<ListView>(form, "lvwDrawingList");
             Rectangle rec = lvwSheets.Items[nSheet].GetBounds(ItemBoundsPortion.Entire);
             MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 2, rec.Left + lvwSheets.Columns[0].Width + 20, rec.Top + rec.Height / 2, 0);
-            Raise(lvwSheets, "OnMouseMove", e);
-            Raise(lvwSheets, "OnMouseDoubleClick", e);
+            Ui.Raise(lvwSheets, "OnMouseMove", e);
+            Ui.Raise(lvwSheets, "OnMouseDoubleClick", e);
             TextBox tbxName = Ui.Field<TextBox>(form, "tbxEditDrawingName");
             tbxName.Text = strName;
             return tbxName.Visible;
@@ -268,22 +262,7 @@ namespace RENSANOR.Tests
         private static void Rename(DWG2RevitLevelConfigForm form, int nSheet, string strName)
         {
             Assert.True(StartRename(form, nSheet, strName));
-            Raise(Ui.Field<TextBox>(form, "tbxEditDrawingName"), "OnKeyDown", new KeyEventArgs(Keys.Enter));
-        }
-
-        /// <summary>把第nSheet张图纸从图纸列表拖到第nFloor个楼层上。</summary>
-        private static void Drag(DWG2RevitLevelConfigForm form, int nSheet, int nFloor)
-        {
-            ListView lvwSheets = Ui.Field<ListView>(form, "lvwDrawingList");
-            ListView lvwFloors = Ui.Field<ListView>(form, "lvwFloorAndDrawing");
-            lvwSheets.Items[nSheet].Selected = true;
-            Type type = typeof(DWG2RevitLevelConfigForm).GetNestedType("DragDropItemData", BindingFlags.NonPublic);
-            Rectangle rec = lvwFloors.Items[nFloor].Bounds;
-            Point pnt = lvwFloors.PointToScreen(new Point(rec.Left + rec.Width / 2, rec.Top + rec.Height / 2));
-            DragEventArgs e = new DragEventArgs(new DataObject(type.ToString(), Activator.CreateInstance(type, lvwSheets.Items[nSheet])), 0, pnt.X, pnt.Y, DragDropEffects.Move, DragDropEffects.None);
-            Raise(lvwFloors, "OnDragOver", e);
-            Assert.Equal(DragDropEffects.Move, e.Effect);
-            Raise(lvwFloors, "OnDragDrop", e);
+            Ui.Raise(Ui.Field<TextBox>(form, "tbxEditDrawingName"), "OnKeyDown", new KeyEventArgs(Keys.Enter));
         }
 
         /// <summary>在文件夹对话框中选择文件夹并确定。</summary>

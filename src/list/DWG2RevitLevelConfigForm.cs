@@ -442,13 +442,7 @@ namespace RENSANOR
                             {
                                 string strDetail = DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo.m_strDWGName;
                                 item.SubItems[2].Text = strDetail;
-                                foreach (var str in strDetail)
-                                {
-                                    if (char.IsDigit(str))
-                                    {
-                                        lstView[i - 1].m_viewImpDWGInfo = this.m_lstViewDWGInfo[(int)str - 49];
-                                    }
-                                }
+                                lstView[i - 1].m_viewImpDWGInfo = DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo;
                                 break;
                             }
                         }

@@ -569,7 +569,7 @@ namespace DwgPreviewLib
         bool TestOsnapPoints(OdGePoint3d ptPick,ref OdDbEntity testedObject)
         {
             // 自动吸附半径 //
-            double size = 2.0;
+            double size = 2.0 * GetScale();
             
             List<OdGePoint3d> points = new List<OdGePoint3d>();
             OdGeVector3d vecX = OdGeVector3d.kXAxis * size;
