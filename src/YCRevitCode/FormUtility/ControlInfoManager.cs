@@ -12,7 +12,6 @@ namespace YCRevitCode.FormUtility
     /// &lt;ControlInfo&gt;
     ///   &lt;Form X="" Y="" Width="" Height=""/&gt;
     ///   &lt;ListView Name=""&gt;&lt;Column Index="" Width=""/&gt;…&lt;/ListView&gt;
-    ///   &lt;Control Name="" Width="" Height=""/&gt;
     /// &lt;/ControlInfo&gt;
     /// </summary>
     public class ControlInfoManager
@@ -23,11 +22,6 @@ namespace YCRevitCode.FormUtility
         private Form m_form;
 
         /// <summary>
-        /// 特殊控件：true 同时保存该控件的大小；false 不保存该控件（列表不保存列宽）
-        /// </summary>
-        private List<KeyValuePair<Control, bool>> m_lstSpecialControl;
-
-        /// <summary>
         /// XML文件路径
         /// </summary>
         private string m_strFilePath;
@@ -36,18 +30,17 @@ namespace YCRevitCode.FormUtility
         /// 构造
         /// </summary>
         /// <param name="form">窗体</param>
-        /// <param name="lstSpecialControl">特殊控件</param>
+        /// <param name="lstSpecialControl">特殊控件（未用）</param>
         /// <param name="strFolder">保存目录，为null时用用户数据目录</param>
         /// <param name="strFileName">文件名（不含扩展名），为null时用窗体名</param>
         public ControlInfoManager(Form form, List<KeyValuePair<Control, bool>> lstSpecialControl, string strFolder, string strFileName)
         {
             m_form = form;
-            m_lstSpecialControl = lstSpecialControl;
             m_strFilePath = (strFolder ?? YC.LIB.Product.UserDataLocation) + "\\" + (strFileName ?? form.Name) + ".xml";
         }
 
         /// <summary>
-        /// 从XML文件恢复窗体的位置大小、列表的列宽和特殊控件的大小
+        /// 从XML文件恢复窗体的位置大小、列表的列宽
         /// </summary>
         public void SetControlInfoToForm()
         {
@@ -55,16 +48,7 @@ namespace YCRevitCode.FormUtility
             {
                 return;
             }
-            XElement root;
-            try
-            {
-                root = XDocument.Load(m_strFilePath).Root;
-            }
-            catch (System.Xml.XmlException)
-            {
-                // 文件损坏时保持设计时的布局
-                return;
-            }
+            XElement root = XDocument.Load(m_strFilePath).Root;
 
             XElement xForm = root.Element("Form");
             if (xForm != null)
@@ -90,19 +74,10 @@ namespace YCRevitCode.FormUtility
                     }
                 }
             }
-
-            foreach (XElement xControl in root.Elements("Control"))
-            {
-                Control ctrl = FindControl(m_form, (string)xControl.Attribute("Name"));
-                if (ctrl != null)
-                {
-                    ctrl.Size = new Size((int)xControl.Attribute("Width"), (int)xControl.Attribute("Height"));
-                }
-            }
         }
 
         /// <summary>
-        /// 把窗体的位置大小、列表的列宽和特殊控件的大小保存到XML文件
+        /// 把窗体的位置大小、列表的列宽保存到XML文件
         /// </summary>
         public void GetControlInfoToXml()
         {
@@ -117,25 +92,12 @@ namespace YCRevitCode.FormUtility
             CollectListViews(m_form, lstListView);
             foreach (ListView lvw in lstListView)
             {
-                if (m_lstSpecialControl.Contains(new KeyValuePair<Control, bool>(lvw, false)))
-                {
-                    continue;
-                }
                 XElement xList = new XElement("ListView", new XAttribute("Name", lvw.Name));
                 foreach (ColumnHeader column in lvw.Columns)
                 {
                     xList.Add(new XElement("Column", new XAttribute("Index", column.Index), new XAttribute("Width", column.Width)));
                 }
                 root.Add(xList);
-            }
-
-            foreach (KeyValuePair<Control, bool> kvp in m_lstSpecialControl)
-            {
-                if (kvp.Value)
-                {
-                    root.Add(new XElement("Control", new XAttribute("Name", kvp.Key.Name),
-                        new XAttribute("Width", kvp.Key.Width), new XAttribute("Height", kvp.Key.Height)));
-                }
             }
 
             new XDocument(root).Save(m_strFilePath);
