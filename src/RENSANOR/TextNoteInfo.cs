@@ -13,8 +13,7 @@ namespace RENSANOR
         public enum AlignHType
         {
             AHT_Left,
-            AHT_Center,
-            AHT_Right
+            AHT_Center
         }
 
         /// <summary>

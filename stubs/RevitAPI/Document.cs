@@ -15,11 +15,8 @@ namespace Autodesk.Revit.DB
         OST_Grids,
         OST_Walls,
         OST_Dimensions,
-        OST_GenericModel,
         OST_Doors,
-        OST_Windows,
-        OST_Columns,
-        OST_Furniture
+        OST_Windows
     }
 
     public enum BuiltInParameter
@@ -46,7 +43,6 @@ namespace Autodesk.Revit.DB
 
     public enum ViewType
     {
-        Undefined,
         FloorPlan
     }
 
@@ -58,31 +54,21 @@ namespace Autodesk.Revit.DB
     public enum DimensionStyleType
     {
         Linear,
-        Angular,
-        Radial,
-        ArcLength
+        Radial
     }
 
     public enum ImportColorMode
     {
-        BlackAndWhite,
-        Preserved,
         Inverted
     }
 
     public enum ImportPlacement
     {
-        Origin,
         Centered
     }
 
     public enum ImportUnit
     {
-        Default,
-        Foot,
-        Inch,
-        Meter,
-        Centimeter,
         Millimeter
     }
 

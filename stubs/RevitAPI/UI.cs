@@ -7,24 +7,9 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
-        private readonly Dictionary<string, string> m_dicLibraryPath = new Dictionary<string, string>();
-
-        public Application()
-        {
-        }
-
         public IDictionary<string, string> GetLibraryPaths()
         {
-            return new Dictionary<string, string>(m_dicLibraryPath);
-        }
-
-        public void SetLibraryPaths(IDictionary<string, string> paths)
-        {
-            m_dicLibraryPath.Clear();
-            foreach (KeyValuePair<string, string> pair in paths)
-            {
-                m_dicLibraryPath.Add(pair.Key, pair.Value);
-            }
+            return new Dictionary<string, string>();
         }
     }
 }
@@ -33,7 +18,6 @@ namespace Autodesk.Revit.UI
 {
     public enum Result
     {
-        Failed = -1,
         Succeeded = 0,
         Cancelled = 1
     }

@@ -98,10 +98,6 @@ namespace Teigha.Core
             return new OdGsModel();
         }
 
-        public virtual void update()
-        {
-        }
-
         // 让窗口重画（重画时控件调用 update）
         public void invalidate()
         {

@@ -13,7 +13,6 @@ namespace Teigha.Core
         eInvalidExtents,
         eNullObjectId,
         eWasErased,
-        eFileNotFound,
         eCantOpenFile,
         eBadDwgHeader,
         eInvalidIndex
@@ -24,31 +23,14 @@ namespace Teigha.Core
     {
         public const OdResult eOk = OdResult.eOk;
 
-        internal OdResult m_code;
-
         public OdError(OdResult code, string message)
             : base(message)
         {
-            m_code = code;
-        }
-
-        public OdError(string message)
-            : this(OdResult.eInvalidInput, message)
-        {
-        }
-
-        internal OdResult code()
-        {
-            return m_code;
         }
     }
 
     public class OdEdException : Exception
     {
-        public OdEdException(string message)
-            : base(message)
-        {
-        }
     }
 
     public class OdRxObject : IDisposable
@@ -198,17 +180,8 @@ namespace Teigha.Core
 
     public enum LineWeight
     {
-        kLnWtByLwDefault = -3,
-        kLnWtByBlock = -2,
         kLnWtByLayer = -1,
-        kLnWt000 = 0,
-        kLnWt013 = 13,
-        kLnWt018 = 18,
-        kLnWt025 = 25,
-        kLnWt030 = 30,
-        kLnWt050 = 50,
-        kLnWt070 = 70,
-        kLnWt100 = 100
+        kLnWt030 = 30
     }
 
     public class OdDbVisualSelection

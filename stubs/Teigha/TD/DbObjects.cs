@@ -10,42 +10,27 @@ namespace Teigha.TD
 {
     public enum OpenMode
     {
-        kNotOpen = -1,
         kForRead = 0,
-        kForWrite = 1,
-        kForNotify = 2
+        kForWrite = 1
     }
 
     public enum OrthographicView
     {
-        kNonOrthoView = 0,
-        kTopView = 1,
-        kBottomView = 2,
-        kFrontView = 3,
-        kBackView = 4,
-        kLeftView = 5,
-        kRightView = 6
+        kTopView = 1
     }
 
     public enum SaveType
     {
-        kDwg = 0,
-        kDxf = 1
+        kDwg = 0
     }
 
     public enum DwgVersion
     {
-        kDHL_1800 = 1,
-        kDHL_1021 = 2,
-        kDHL_1024 = 3,
-        kDHL_1027 = 4,
-        kDHL_1032 = 5,
         kDHL_CURRENT = 5
     }
 
     public enum MeasurementValue
     {
-        kEnglish = 0,
         kMetric = 1
     }
 
@@ -120,7 +105,6 @@ namespace Teigha.TD
         internal OdDbDatabase m_db;
         internal OdDbObjectId m_id;
         internal bool m_erased;
-        internal OdDbDictionary m_extensionDictionary;
 
         internal OdDbObject()
         {
@@ -137,13 +121,10 @@ namespace Teigha.TD
             return OdResult.eOk;
         }
 
+        // 这个替身的对象没有扩展字典
         public OdDbObjectId extensionDictionary()
         {
-            if (m_extensionDictionary == null)
-            {
-                return new OdDbObjectId(null);
-            }
-            return m_extensionDictionary.objectId();
+            return new OdDbObjectId(null);
         }
 
         // 同一个类的深拷贝，不在任何数据库里（图层、文字样式、块仍指向原来的记录）
@@ -153,7 +134,6 @@ namespace Teigha.TD
             copy.m_db = null;
             copy.m_id = null;
             copy.m_erased = false;
-            copy.m_extensionDictionary = null;
             copy.copyOwnData();
             return copy;
         }
@@ -380,44 +360,34 @@ namespace Teigha.TD
         }
     }
 
+    // 字典总是空的（见 extensionDictionary）
     public class OdDbDictionaryIterator
     {
-        private readonly List<OdDbObject> m_items;
-        private int m_index;
-
-        internal OdDbDictionaryIterator(List<OdDbObject> items)
-        {
-            m_items = new List<OdDbObject>(items);
-        }
-
         public bool done()
         {
-            return m_index >= m_items.Count;
+            return true;
         }
 
         public bool next()
         {
-            m_index++;
-            return !done();
+            return false;
         }
 
         public OdDbObject getObject()
         {
-            return done() ? null : m_items[m_index];
+            return null;
         }
     }
 
     public class OdDbDictionary : OdDbObject
     {
-        internal List<OdDbObject> m_items = new List<OdDbObject>();
-
         internal OdDbDictionary()
         {
         }
 
         public OdDbDictionaryIterator newIterator()
         {
-            return new OdDbDictionaryIterator(m_items);
+            return new OdDbDictionaryIterator();
         }
     }
 

@@ -42,11 +42,6 @@ namespace Teigha.TD
             return OdResult.eOk;
         }
 
-        public virtual OdResult transformBy(OdGeMatrix3d m)
-        {
-            return OdResult.eNotApplicable;
-        }
-
         public string layer()
         {
             return m_layer != null ? m_layer.m_name : "0";
@@ -86,19 +81,6 @@ namespace Teigha.TD
         {
             return new OdGePoint3d(p).transformBy(m);
         }
-
-        // 变换后 x 轴方向的角度、长度
-        internal static void transformedDirection(OdGeMatrix3d m, double angle, out double newAngle, out double scale)
-        {
-            OdGeVector3d v = new OdGeVector3d(Math.Cos(angle), Math.Sin(angle), 0).transformBy(m);
-            newAngle = Math.Atan2(v.y, v.x);
-            scale = Math.Sqrt(v.x * v.x + v.y * v.y);
-        }
-
-        internal static bool isMirror(OdGeMatrix3d m)
-        {
-            return m[0, 0] * m[1, 1] - m[0, 1] * m[1, 0] < 0;
-        }
     }
 
     public class OdDbCurve : OdDbEntity
@@ -113,11 +95,6 @@ namespace Teigha.TD
         }
 
         public virtual OdResult getStartPoint(OdGePoint3d result)
-        {
-            return OdResult.eNotApplicable;
-        }
-
-        public virtual OdResult getEndPoint(OdGePoint3d result)
         {
             return OdResult.eNotApplicable;
         }
@@ -175,13 +152,13 @@ namespace Teigha.TD
             return OdResult.eOk;
         }
 
-        public override OdResult getEndPoint(OdGePoint3d result)
+        public OdResult getEndPoint(OdGePoint3d result)
         {
             fill(result, m_end);
             return OdResult.eOk;
         }
 
-        public override OdResult transformBy(OdGeMatrix3d m)
+        public OdResult transformBy(OdGeMatrix3d m)
         {
             m_start.transformBy(m);
             m_end.transformBy(m);
@@ -218,11 +195,6 @@ namespace Teigha.TD
         {
         }
 
-        public static new OdDbArc cast(OdRxObject obj)
-        {
-            return obj as OdDbArc;
-        }
-
         private double sweep()
         {
             double s = m_endAngle - m_startAngle;
@@ -241,32 +213,6 @@ namespace Teigha.TD
         public override OdResult getStartPoint(OdGePoint3d result)
         {
             fill(result, pointAtAngle(m_startAngle));
-            return OdResult.eOk;
-        }
-
-        public override OdResult getEndPoint(OdGePoint3d result)
-        {
-            fill(result, pointAtAngle(m_endAngle));
-            return OdResult.eOk;
-        }
-
-        public override OdResult transformBy(OdGeMatrix3d m)
-        {
-            double a0, a1, scale;
-            transformedDirection(m, m_startAngle, out a0, out scale);
-            transformedDirection(m, m_endAngle, out a1, out scale);
-            m_center.transformBy(m);
-            m_radius *= scale;
-            if (isMirror(m))
-            {
-                m_startAngle = a1;
-                m_endAngle = a0;
-            }
-            else
-            {
-                m_startAngle = a0;
-                m_endAngle = a1;
-            }
             return OdResult.eOk;
         }
 
@@ -394,16 +340,6 @@ namespace Teigha.TD
             return OdResult.eOk;
         }
 
-        public override OdResult getEndPoint(OdGePoint3d result)
-        {
-            if (m_points.Count == 0)
-            {
-                return OdResult.eNotApplicable;
-            }
-            fill(result, m_closed ? m_points[0] : m_points[m_points.Count - 1]);
-            return OdResult.eOk;
-        }
-
         // 各段：直线段给 OdDbLine，带凸度的段给 OdDbArc；图层随多段线
         public OdResult subExplode(OdRxObjectPtrArray entitySet)
         {
@@ -488,22 +424,6 @@ namespace Teigha.TD
                 list.Add(new OdGePoint3d(b));
             }
             return list;
-        }
-
-        public override OdResult transformBy(OdGeMatrix3d m)
-        {
-            foreach (OdGePoint3d p in m_points)
-            {
-                p.transformBy(m);
-            }
-            if (isMirror(m))
-            {
-                for (int i = 0; i < m_bulges.Count; i++)
-                {
-                    m_bulges[i] = -m_bulges[i];
-                }
-            }
-            return OdResult.eOk;
         }
 
         internal override void copyOwnData()
@@ -599,17 +519,6 @@ namespace Teigha.TD
                 new OdGePoint3d(p.x, p.y, p.z),
                 new OdGePoint3d(p.x + w * c, p.y + w * s, p.z)
             };
-        }
-
-        public override OdResult transformBy(OdGeMatrix3d m)
-        {
-            double angle, scale, upAngle, upScale;
-            transformedDirection(m, m_rotation, out angle, out scale);
-            transformedDirection(m, m_rotation + Math.PI / 2, out upAngle, out upScale);
-            m_position.transformBy(m);
-            m_rotation = angle;
-            m_height *= upScale;
-            return OdResult.eOk;
         }
 
         internal override void copyOwnData()
@@ -717,18 +626,6 @@ namespace Teigha.TD
             };
         }
 
-        public override OdResult transformBy(OdGeMatrix3d m)
-        {
-            double angle, scale, upAngle, upScale;
-            transformedDirection(m, m_rotation, out angle, out scale);
-            transformedDirection(m, m_rotation + Math.PI / 2, out upAngle, out upScale);
-            m_location.transformBy(m);
-            m_rotation = angle;
-            m_height *= upScale;
-            m_width *= scale;
-            return OdResult.eOk;
-        }
-
         internal override void copyOwnData()
         {
             m_location = new OdGePoint3d(m_location);
@@ -774,18 +671,6 @@ namespace Teigha.TD
                 * OdGeMatrix3d.rotation(m_rotation, OdGeVector3d.kZAxis, new OdGePoint3d())
                 * OdGeMatrix3d.scaling(m_scaleX, m_scaleY, 1)
                 * OdGeMatrix3d.translation(-origin.x, -origin.y, -origin.z);
-        }
-
-        public override OdResult transformBy(OdGeMatrix3d m)
-        {
-            double angle, scale, upAngle, upScale;
-            transformedDirection(m, m_rotation, out angle, out scale);
-            transformedDirection(m, m_rotation + Math.PI / 2, out upAngle, out upScale);
-            m_position.transformBy(m);
-            m_rotation = angle;
-            m_scaleX *= scale;
-            m_scaleY *= isMirror(m) ? -upScale : upScale;
-            return OdResult.eOk;
         }
 
         internal override void copyOwnData()

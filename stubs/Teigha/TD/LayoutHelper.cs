@@ -38,7 +38,7 @@ namespace Teigha.TD
             return m_db.m_modelSpace.getGeomExtents(ext) == OdResult.eOk;
         }
 
-        public override void update()
+        public void update()
         {
             Control control = windowControl();
             if (control == null || m_views.Count == 0)

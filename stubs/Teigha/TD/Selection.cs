@@ -103,7 +103,7 @@ namespace Teigha.TD
                     }
                     for (int i = 0; i + 1 < chain.Count; i++)
                     {
-                        if (crossesBoundary(chain[i], chain[i + 1], polygon))
+                        if (meetsBoundary(chain[i], chain[i + 1], polygon, false))
                         {
                             return false;
                         }
@@ -122,7 +122,7 @@ namespace Teigha.TD
                 }
                 for (int i = 0; i + 1 < chain.Count; i++)
                 {
-                    if (touchesBoundary(chain[i], chain[i + 1], polygon))
+                    if (meetsBoundary(chain[i], chain[i + 1], polygon, true))
                     {
                         return true;
                     }
@@ -173,8 +173,8 @@ namespace Teigha.TD
                 && p.y >= Math.Min(a.y, b.y) - eps && p.y <= Math.Max(a.y, b.y) + eps;
         }
 
-        // 线段与多边形的某条边真正交叉（各自穿过对方）
-        private static bool crossesBoundary(OdGePoint3d p, OdGePoint3d q, OdGePoint3d[] polygon)
+        // 线段与多边形的某条边真正交叉（各自穿过对方）；touch 时相接也算
+        private static bool meetsBoundary(OdGePoint3d p, OdGePoint3d q, OdGePoint3d[] polygon, bool touch)
         {
             int n = polygon.Length;
             for (int i = 0; i < n; i++)
@@ -189,27 +189,7 @@ namespace Teigha.TD
                 {
                     return true;
                 }
-            }
-            return false;
-        }
-
-        // 线段与多边形的某条边相交或相接
-        private static bool touchesBoundary(OdGePoint3d p, OdGePoint3d q, OdGePoint3d[] polygon)
-        {
-            int n = polygon.Length;
-            for (int i = 0; i < n; i++)
-            {
-                OdGePoint3d a = polygon[i];
-                OdGePoint3d b = polygon[(i + 1) % n];
-                double d1 = cross(p, q, a);
-                double d2 = cross(p, q, b);
-                double d3 = cross(a, b, p);
-                double d4 = cross(a, b, q);
-                if (((d1 > 0 && d2 < 0) || (d1 < 0 && d2 > 0)) && ((d3 > 0 && d4 < 0) || (d3 < 0 && d4 > 0)))
-                {
-                    return true;
-                }
-                if (onSegment(a, p, q) || onSegment(b, p, q) || onSegment(p, a, b) || onSegment(q, a, b))
+                if (touch && (onSegment(a, p, q) || onSegment(b, p, q) || onSegment(p, a, b) || onSegment(q, a, b)))
                 {
                     return true;
                 }
