@@ -76,14 +76,9 @@ namespace Teigha.TD
         internal virtual void collectChains(OdGeMatrix3d m, List<List<OdGePoint3d>> chains)
         {
         }
-
-        internal static OdGePoint3d transformed(OdGePoint3d p, OdGeMatrix3d m)
-        {
-            return new OdGePoint3d(p).transformBy(m);
-        }
     }
 
-    public class OdDbCurve : OdDbEntity
+    public abstract class OdDbCurve : OdDbEntity
     {
         internal OdDbCurve()
         {
@@ -97,6 +92,27 @@ namespace Teigha.TD
         public virtual OdResult getStartPoint(OdGePoint3d result)
         {
             return OdResult.eNotApplicable;
+        }
+
+        // 曲线上依次的点（新建的副本），供外框和选择用
+        internal abstract List<OdGePoint3d> samples();
+
+        internal override void collectOutline(OdGeMatrix3d m, List<OdGePoint3d> points, int depth)
+        {
+            foreach (OdGePoint3d p in samples())
+            {
+                points.Add(p.transformBy(m));
+            }
+        }
+
+        internal override void collectChains(OdGeMatrix3d m, List<List<OdGePoint3d>> chains)
+        {
+            List<OdGePoint3d> chain = samples();
+            foreach (OdGePoint3d p in chain)
+            {
+                p.transformBy(m);
+            }
+            chains.Add(chain);
         }
 
         internal static void fill(OdGePoint3d result, OdGePoint3d p)
@@ -171,15 +187,9 @@ namespace Teigha.TD
             m_end = new OdGePoint3d(m_end);
         }
 
-        internal override void collectOutline(OdGeMatrix3d m, List<OdGePoint3d> points, int depth)
+        internal override List<OdGePoint3d> samples()
         {
-            points.Add(transformed(m_start, m));
-            points.Add(transformed(m_end, m));
-        }
-
-        internal override void collectChains(OdGeMatrix3d m, List<List<OdGePoint3d>> chains)
-        {
-            chains.Add(new List<OdGePoint3d> { transformed(m_start, m), transformed(m_end, m) });
+            return new List<OdGePoint3d> { new OdGePoint3d(m_start), new OdGePoint3d(m_end) };
         }
     }
 
@@ -221,7 +231,7 @@ namespace Teigha.TD
             m_center = new OdGePoint3d(m_center);
         }
 
-        internal List<OdGePoint3d> samples()
+        internal override List<OdGePoint3d> samples()
         {
             List<OdGePoint3d> list = new List<OdGePoint3d>();
             double s = sweep();
@@ -230,24 +240,6 @@ namespace Teigha.TD
                 list.Add(pointAtAngle(m_startAngle + s * i / 32));
             }
             return list;
-        }
-
-        internal override void collectOutline(OdGeMatrix3d m, List<OdGePoint3d> points, int depth)
-        {
-            foreach (OdGePoint3d p in samples())
-            {
-                points.Add(p.transformBy(m));
-            }
-        }
-
-        internal override void collectChains(OdGeMatrix3d m, List<List<OdGePoint3d>> chains)
-        {
-            List<OdGePoint3d> chain = samples();
-            foreach (OdGePoint3d p in chain)
-            {
-                p.transformBy(m);
-            }
-            chains.Add(chain);
         }
     }
 
@@ -394,7 +386,7 @@ namespace Teigha.TD
         }
 
         // 整条多段线取样成一组点（圆弧每段 32 份）
-        internal List<OdGePoint3d> samples()
+        internal override List<OdGePoint3d> samples()
         {
             List<OdGePoint3d> list = new List<OdGePoint3d>();
             int n = m_points.Count;
@@ -435,24 +427,6 @@ namespace Teigha.TD
             }
             m_points = points;
             m_bulges = new List<double>(m_bulges);
-        }
-
-        internal override void collectOutline(OdGeMatrix3d m, List<OdGePoint3d> points, int depth)
-        {
-            foreach (OdGePoint3d p in samples())
-            {
-                points.Add(p.transformBy(m));
-            }
-        }
-
-        internal override void collectChains(OdGeMatrix3d m, List<List<OdGePoint3d>> chains)
-        {
-            List<OdGePoint3d> chain = samples();
-            foreach (OdGePoint3d p in chain)
-            {
-                p.transformBy(m);
-            }
-            chains.Add(chain);
         }
     }
 
