@@ -41,7 +41,9 @@ namespace RENSANOR
                         foreach (var obj in ods)
                         {
                             OdDbText objText = OdDbText.cast(obj);
-                            strItem += objText.textString();
+                            // 炸开后不是单行文字的部分跳过
+                            if (objText != null)
+                                strItem += objText.textString();
                         }
                     }
                     catch (Exception e)

@@ -275,7 +275,7 @@ namespace RENSANOR
                 {
                     return -1;
                 }
-                return 1;
+                return Geometry.IsEqual(x.RectMin.X, y.RectMin.X, dHffSheetEdgeLen) && Geometry.IsEqual(x.RectMin.Y, y.RectMin.Y, dHffSheetEdgeLen) ? 0 : 1;
             });
             List<FrameInfo> lstFrameData = new List<FrameInfo>();
             if (!GetFrameInfo(ref lstFrameData, lstLoopsEdge))
@@ -328,6 +328,7 @@ namespace RENSANOR
                     m_strBlockFramePath = SaveFilePath + "图纸" + nIndex.ToString() + ".dwg";
 
                     m_dbResult.writeFile(m_strBlockFramePath, SaveType.kDwg, m_db.originalFileVersion(), false);
+                    m_dbResult.Dispose();
 
                     retPt3d.m_ArPoint3d = lstFrameData[i].Pt3d;
                     retPt3d.m_lstCurve = lstFrameData[i].lstCurve;
@@ -343,6 +344,8 @@ namespace RENSANOR
             {
                 progressBar.Close();
                 progressBar.Dispose();
+                // 拆图失败：返回空集合，由调用处报告
+                return new List<ViewImpDWGInfo>();
             }
             AimSaveFilePath = SaveFilePath;
             #region 保存所有块引用成CAD文件

@@ -191,9 +191,9 @@ namespace RENSANOR
             {
                 if (dicSearchItemByKeyWord.Keys.Contains(item)) continue;
 
-                var lstRes = fuzzySearchManger.Search(item);
+                var lstRes = new List<ISearchItem>();
 
-                foreach (var itemTemp in lstRes)
+                foreach (var itemTemp in fuzzySearchManger.Search(item))
                 {
                     string name = itemTemp.ItemName.RemoveSpace();
                     if (name.Length < nMaxKeyLen * 2)
@@ -392,13 +392,23 @@ namespace RENSANOR
                     {
                         return -1;
                     }
+                    else if (Geometry.LessThan(refInfoY.CenterDis, refInfoX.CenterDis,
+                                 Math.Max(refInfoX.CenterDis,
+                                     refInfoY.CenterDis) / 3))
+                    {
+                        return 1;
+                    }
                     else if (Geometry.LessThan(aX, aY))
                     {
                         return -1;
                     }
-                    else
+                    else if (Geometry.LessThan(aY, aX))
                     {
                         return 1;
+                    }
+                    else
+                    {
+                        return 0;
                     }
                 }
             });
