@@ -256,6 +256,21 @@ namespace RENSANOR.Tests
             });
         }
 
+        [Fact]
+        public void Plotter_RotatedTopAlignedTextTurnsAboutItsBoxCentre()
+        {
+            // 顶对齐的文字转180°仍落在自己的外框里：外框居中，在图面中间一带
+            TextNoteInfo ti = new TextNoteInfo("标高", PenColor.PC_Black, 1, XYZ.Zero, 10, 2) { m_AlignH = TextNoteInfo.AlignHType.AHT_Center, m_AlignV = TextNoteInfo.AlignVType.AVT_Top, m_Angle = Math.PI };
+            using (Control control = new Control { Size = new System.Drawing.Size(200, 200) })
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(200, 200))
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+            {
+                g.TranslateTransform(100, 100);
+                new DrawingPlotter(control, g, new List<TextNoteInfo> { ti }).Draw();
+                Assert.Contains(Enumerable.Range(0, 200 * 40), n => bmp.GetPixel(n % 200, 80 + n / 200).R < 128);
+            }
+        }
+
         private static DlgLevelSet Open(ExternalCommandData data)
         {
             DlgLevelSet d = new DlgLevelSet(data.Application, null);

@@ -96,6 +96,30 @@ namespace RENSANOR.Tests
             });
         }
 
+        [Fact]
+        public void Preview_MouseMoveBeforeAnyDrawingIsIgnored()
+        {
+            Ui.Run(() =>
+            {
+                using (DwgPreview view = new DwgPreview())
+                {
+                    Call(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 10, 10, 0));
+                }
+            });
+        }
+
+        [Fact]
+        public void Preview_MiddleDoubleClickBeforeAnyDrawingIsIgnored()
+        {
+            Ui.Run(() =>
+            {
+                using (DwgPreview view = new DwgPreview())
+                {
+                    Call(view, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Middle, 2, 10, 10, 0));
+                }
+            });
+        }
+
         private static string Saved(OdDbDatabase db)
         {
             string strPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dwg");

@@ -32,7 +32,7 @@ namespace RENSANOR
 			{
 				EdgeLoop.Add(new YCRGeometry.EdgeInfo(item));
 			}
-			EdgeIsTransparent = rhs.EdgeIsTransparent;
+			EdgeIsTransparent = new List<bool>(rhs.EdgeIsTransparent);
 			Color = rhs.Color;
 		}
 
@@ -195,6 +195,7 @@ namespace RENSANOR
 						DrawArc(pen, arc, transform);
 					}
 				}
+				pen.Dispose();
 			}
 
 			foreach (TextNoteInfo textNote in m_TextNotes)
@@ -478,12 +479,12 @@ namespace RENSANOR
 
 			if (textNoteInfo.m_AlignV == TextNoteInfo.AlignVType.AVT_Top)
 			{
-				position -= (Autodesk.Revit.DB.XYZ.BasisY * (height / 2));
+				position += (Autodesk.Revit.DB.XYZ.BasisY * (height / 2));
 				stringFormat.LineAlignment = System.Drawing.StringAlignment.Far;
 			}
 			else if (textNoteInfo.m_AlignV == TextNoteInfo.AlignVType.AVT_Bottom)
 			{
-				position += (Autodesk.Revit.DB.XYZ.BasisY * (height / 2));
+				position -= (Autodesk.Revit.DB.XYZ.BasisY * (height / 2));
 				stringFormat.LineAlignment = System.Drawing.StringAlignment.Center;
 			}
 			else

@@ -467,7 +467,7 @@ namespace DwgPreviewLib
         /// <param name="e"></param>
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {  
-            if (e.Button == MouseButtons.Middle)
+            if (e.Button == MouseButtons.Middle && _hDevice != null)
             {
                 using (OdGsView pView = _hDevice.viewAt(0))
                 {
@@ -568,6 +568,11 @@ namespace DwgPreviewLib
 
         bool TestOsnapPoints(OdGePoint3d ptPick,ref OdDbEntity testedObject)
         {
+            if (_hDevice == null)
+            {
+                return false;
+            }
+
             // 自动吸附半径 //
             double size = 2.0 * GetScale();
             
