@@ -505,6 +505,12 @@ namespace RENSANOR
 			m_Graphics.FillEllipse(System.Drawing.Brushes.White, rect);
 			m_Graphics.DrawString(textNoteInfo.m_Text, font, solidBrush, rect, stringFormat);
 			m_Graphics.Transform = matrix;
+			font.Dispose();
+			solidBrush.Dispose();
+			stringFormat.Dispose();
+			rotateMatrix.Dispose();
+			matrix.Dispose();
+			inMatrix.Dispose();
 		}
 
 		private void DrawFillRegion(FillRegion fillRegion, Autodesk.Revit.DB.Transform trans)
@@ -540,7 +546,11 @@ namespace RENSANOR
 				}
 				//填充
 				var brush = new System.Drawing.SolidBrush(PenColorToColor(fillRegion.Color));
-				m_Graphics.FillRegion(brush, new System.Drawing.Region(gp));
+				var region = new System.Drawing.Region(gp);
+				m_Graphics.FillRegion(brush, region);
+				region.Dispose();
+				brush.Dispose();
+				gp.Dispose();
 			}
 			catch (System.Exception)
 			{

@@ -131,6 +131,17 @@ namespace DwgPreviewLib
 
         public void RefreshView()
         {
+            // 释放上次刷新的设备和渲染器
+            if (_hDevice != null)
+            {
+                _hDevice.eraseAllViews();
+                _hDevice.Dispose();
+                _hDevice = null;
+            }
+            if (_graphics != null)
+            {
+                _graphics.Dispose();
+            }
             _graphics = Graphics.FromHwnd(this.Handle);
             _ctx = OdGiContextForDbDatabase.createObject();
 
@@ -387,6 +398,7 @@ namespace DwgPreviewLib
                 pos -= vec;
                 target -= vec;
                 pView.setView(pos, target, upVector, width, height, perspective?OdGsView.Projection.kPerspective:OdGsView.Projection.kParallel);
+                _hDevice.update();
             }
         }
 
@@ -664,7 +676,7 @@ namespace DwgPreviewLib
 
         public EUiStatus pickElements(ref List<OdDbObjectId> lstMainPipeSelectionObjectId)
         {
-            m_lstTempObjectId.Clear();
+            m_lstTempObjectId = new List<OdDbObjectId>();
             EUiStatus uiStatus = EUiStatus.eOk;
 
             while (true)
