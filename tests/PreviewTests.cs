@@ -97,24 +97,13 @@ namespace RENSANOR.Tests
         }
 
         [Fact]
-        public void Preview_MouseMoveBeforeAnyDrawingIsIgnored()
+        public void Preview_MouseBeforeAnyDrawingIsIgnored()
         {
             Ui.Run(() =>
             {
                 using (DwgPreview view = new DwgPreview())
                 {
                     Call(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 10, 10, 0));
-                }
-            });
-        }
-
-        [Fact]
-        public void Preview_MiddleDoubleClickBeforeAnyDrawingIsIgnored()
-        {
-            Ui.Run(() =>
-            {
-                using (DwgPreview view = new DwgPreview())
-                {
                     Call(view, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Middle, 2, 10, 10, 0));
                 }
             });
