@@ -11,6 +11,7 @@ using DwgPreviewLib;
 using Teigha.Core;
 using Teigha.TD;
 using Xunit;
+using YCRevitCode.FormUtility;
 using Form = System.Windows.Forms.Form;
 using Point = System.Drawing.Point;
 using View = Autodesk.Revit.DB.View;
@@ -147,6 +148,40 @@ namespace RENSANOR.Tests
                 }
             });
             Directory.Delete(strFolder, true);
+        }
+
+        [Fact]
+        public void Confirm_IntoTheTemporaryFolderKeepsTheLinkedSheets()
+        {
+            WithWindow((form, doc) =>
+            {
+                Ui.Drag(form, 0, 2);
+                string strTemp = Ui.Field<string>(form, "m_strAimSaveFilePath");
+                // 选临时文件夹本身（Windows给出的路径）
+                Ui.Answer(ChooseFolder(strTemp.TrimEnd('\\')));
+                Ui.Field<Button>(form, "btnOK").PerformClick();
+
+                ImportInstance link = new FilteredElementCollector(doc).OfClass(typeof(ImportInstance)).Cast<ImportInstance>().Single();
+                Assert.True(File.Exists(strTemp.Replace('\\', '/') + link.Category.Name), "链接的图纸被改名了");
+                Assert.True(File.Exists(strTemp.Replace('\\', '/') + "一层平面图.dwg"));
+            });
+        }
+
+        [Fact]
+        public void Layout_RestoresAfterSavingAListViewWithoutAName()
+        {
+            Ui.Run(() =>
+            {
+                using (Form form = new Form { Name = "LayoutTest", StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(10, 20, 300, 200) })
+                {
+                    form.Controls.Add(new ListView());
+                    ControlInfoManager manager = new ControlInfoManager(form, null, null, null);
+                    manager.GetControlInfoToXml();
+                    form.Bounds = new Rectangle(0, 0, 400, 300);
+                    manager.SetControlInfoToForm();
+                    Assert.Equal(new Rectangle(10, 20, 300, 200), form.Bounds);
+                }
+            });
         }
 
         [Theory]

@@ -358,8 +358,13 @@ namespace RENSANOR
                 foreach (OdDbCurve cv in this.m_lstOdGiDrawable)
                 {
                     bool bErase = this.m_gsView.erase(cv);
+                    cv.Dispose();
                 }
                 this.m_lstOdGiDrawable.Clear();  //清空集合。
+            }
+            if (this.m_gsModelBlockFrame != null)
+            {
+                this.m_gsModelBlockFrame.Dispose();  //释放上一次的图框模型。
             }
             this.m_gsModelBlockFrame = ((OdGsDevice)view._hDevice).createModel();
             this.m_gsView = ((OdGsDevice)view._hDevice).viewAt(0);
@@ -545,8 +550,11 @@ namespace RENSANOR
                 {
                     this.lvwFloorAndDrawing.Invalidate();
                 }
-                Graphics g = this.lvwFloorAndDrawing.CreateGraphics();
-                g.DrawRectangle(new Pen(Color.Red, 2), toItem.Bounds);
+                using (Graphics g = this.lvwFloorAndDrawing.CreateGraphics())
+                using (Pen pen = new Pen(Color.Red, 2))
+                {
+                    g.DrawRectangle(pen, toItem.Bounds);
+                }
                 this.m_lvItemLast = toItem;
             }
         }
@@ -602,7 +610,7 @@ namespace RENSANOR
             if (e.IsSelected)
             {
                 int nIndex = e.ItemIndex;
-                string strPreViewYCDrawName = this.lvwFloorAndDrawing.SelectedItems[0].SubItems[2].ToString();
+                string strPreViewYCDrawName = this.lvwFloorAndDrawing.SelectedItems[0].SubItems[2].Text;
                 if (strPreViewYCDrawName == "" || strPreViewYCDrawName == null)
                 {
                     return;
@@ -738,7 +746,7 @@ namespace RENSANOR
 
                         string strNewDrawFilePath = this.m_strAimSaveFilePath + @"\" + strTmpDrawName + ".dwg";
 
-                        File.Move(info.m_strDWGPath, strNewDrawFilePath);
+                        File.Copy(info.m_strDWGPath, strNewDrawFilePath);  //已链接的图纸留在原处，复制一份为图名。
                     }
                 }
                 catch (Exception)

@@ -125,9 +125,13 @@ namespace YCRevitCode.FormUtility
         /// </summary>
         /// <param name="parent">父控件</param>
         /// <param name="strName">控件名</param>
-        /// <returns>找不到时返回null</returns>
+        /// <returns>找不到或控件名为空时返回null</returns>
         private static Control FindControl(Control parent, string strName)
         {
+            if (string.IsNullOrEmpty(strName))
+            {
+                return null;
+            }
             Control[] arCtrl = parent.Controls.Find(strName, true);
             return arCtrl.Length > 0 ? arCtrl[0] : null;
         }
