@@ -443,7 +443,7 @@ namespace RENSANOR
                     {
                         if (lstView[i - 1].m_view.Id == DWG2RevitLevelConfigForm.m_lstView[j].m_view.Id)
                         {
-                            if (DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo != null && (DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo.m_strDWGPath != null || DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo.m_strDWGPath != ""))
+                            if (DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo != null && (DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo.m_strDWGPath != null && DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo.m_strDWGPath != ""))
                             {
                                 string strDetail = DWG2RevitLevelConfigForm.m_lstView[j].m_viewImpDWGInfo.m_strDWGName;
                                 item.SubItems[2].Text = strDetail;
@@ -714,11 +714,12 @@ namespace RENSANOR
                     catch
                     {
                         tran.RollBack();
+                        YCMessageBox.Show(DWG2RevitLevelConfigForm.m_lstView[i].m_view.Name + "链接图纸失败！");
                     }
                 }
             }
 
-            if (barForm.IsDisposed || barForm.m_stopTag) { barForm.RefreshProgressBar(); }
+            if (!barForm.IsDisposed && !barForm.m_stopTag) { barForm.RefreshProgressBar(); }
 
             //保存为自定义保存路径（指定保存拆分为图纸）。
             if (bSaveDefault)
@@ -762,7 +763,7 @@ namespace RENSANOR
                 this.DeleteTmpFiles();
             }
 
-            if (barForm.IsDisposed || barForm.m_stopTag) { barForm.RefreshProgressBar(); }
+            if (!barForm.IsDisposed && !barForm.m_stopTag) { barForm.RefreshProgressBar(); }
             if (!barForm.IsDisposed) { barForm.Dispose(); }
             this.Close();
         }
@@ -1151,7 +1152,7 @@ namespace RENSANOR
             }
             catch (Exception)
             {
-                Trace.Assert(true, "图名更新失败！");
+                YCMessageBox.Show("图名更新失败！");
             }
             this.tbxEditDrawingName.Visible = false;
         }
