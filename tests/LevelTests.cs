@@ -212,6 +212,37 @@ namespace RENSANOR.Tests
             });
         }
 
+        [Fact]
+        public void LevelSet_RefusedDeleteChangesNothing()
+        {
+            Ui.Run(() =>
+            {
+                DlgLevelSet d = Open(Ui.NewDocument());
+                Select(d, 2, 3);    // 2F和打开的1F
+                Assert.Equal("不允许删除当前打开的楼层！", Refused(() => Call(d, "btnDel_Click")));
+                Assert.Empty(Ui.Field<List<int>>(d, "deletedLevelIds"));
+                Select(d, 0);
+                Assert.Equal("9000.0", Ui.Field<TextBox>(d, "tbEle").Text);
+                d.Close();
+            });
+        }
+
+        [Fact]
+        public void LevelSet_DeleteRefusesAllLevelsWhenNoPlanIsOpen()
+        {
+            Ui.Run(() =>
+            {
+                ExternalCommandData data = Ui.NewDocument();
+                // 当前视图不是平面视图（如三维视图）
+                data.Application.ActiveUIDocument.ActiveView = (Autodesk.Revit.DB.View)Activator.CreateInstance(typeof(Autodesk.Revit.DB.View), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { data.Application.ActiveUIDocument.Document, ElementId.InvalidElementId, (ViewType)1 }, null);
+                DlgLevelSet d = Open(data);
+                Select(d, 0, 1, 2, 3);
+                Assert.Equal("不允许删除唯一的楼层！", Refused(() => Call(d, "btnDel_Click")));
+                Assert.Equal(4, Ui.Field<ListView>(d, "lvLevels").Items.Count);
+                d.Close();
+            });
+        }
+
         [Theory]
         [InlineData("a", "3", "3000", "起始编号只能是整数！")]
         [InlineData("1", "3", "0", "楼层高度只能是正实数！")]
@@ -269,6 +300,52 @@ namespace RENSANOR.Tests
                 new DrawingPlotter(control, g, new List<TextNoteInfo> { ti }).Draw();
                 Assert.Contains(Enumerable.Range(0, 200 * 40), n => bmp.GetPixel(n % 200, 80 + n / 200).R < 128);
             }
+        }
+
+        [Fact]
+        public void MultAddLevels_WithoutTheNamedHeadTypesStillAddsLevels()
+        {
+            Ui.Run(() =>
+            {
+                ExternalCommandData data = OtherHeadTypes();
+                DlgLevelSet d = Open(data);
+                Select(d, 2);
+                AddLevels(d, "btnAdd_Click", "1", "3000");
+                Select(d, 2);
+                Call(d, "btnApply_Click");
+                Assert.StartsWith("RF 12000 0 上标头 8mm|3F 9000 3000 上标头 8mm|楼层3F 6000 3000 |2F 3000 3000 上标头 8mm", Table(d));
+                // 新层保留默认的标头类型
+                d.CreateLevel("楼层3F", 6000, "");
+                Assert.Contains(new FilteredElementCollector(data.Application.ActiveUIDocument.Document).OfClass(typeof(Level)).Cast<Level>(), l => l.Name == "楼层3F");
+                d.Close();
+            });
+        }
+
+        [Fact]
+        public void MultModify_WithoutTheNamedHeadTypesKeepsTheHeadType()
+        {
+            Ui.Run(() =>
+            {
+                List<LevelsDataSource> lst = new List<LevelsDataSource> { new LevelsDataSource { Name = "2F", Elevation = 3000, LevelHeight = 3000, Type = "上标头 8mm" } };
+                using (DlgMultModify m = new DlgMultModify(OtherHeadTypes().Application, ref lst))
+                {
+                    Ui.Field<TextBox>(m, "tbHeight").Text = "3300";
+                    Call(m, "btnOK_Click");
+                    Assert.Equal(DialogResult.OK, m.DialogResult);
+                    Assert.Equal("3300 上标头 8mm", lst[0].LevelHeight + " " + lst[0].Type);
+                }
+            });
+        }
+
+        /// <summary>示例文档，但标头类型另有名称（如英文样板）。</summary>
+        private static ExternalCommandData OtherHeadTypes()
+        {
+            ExternalCommandData data = Ui.NewDocument();
+            foreach (LevelType type in new FilteredElementCollector(data.Application.ActiveUIDocument.Document).OfClass(typeof(LevelType)).Cast<LevelType>().ToList())
+            {
+                type.Name += " 8mm";
+            }
+            return data;
         }
 
         private static DlgLevelSet Open(ExternalCommandData data)

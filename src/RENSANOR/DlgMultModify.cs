@@ -112,7 +112,11 @@ namespace RENSANOR
 
             foreach (LevelsDataSource ds in m_lstItems)
             {
-                ds.Type = cmbSymType.SelectedItem.ToString();
+                //没有可选的标头样式时保留原样式
+                if (cmbSymType.SelectedItem != null)
+                {
+                    ds.Type = cmbSymType.SelectedItem.ToString();
+                }
             }
             this.DialogResult = DialogResult.OK;
         }

@@ -304,22 +304,30 @@ namespace RENSANOR
         //修改已存在层数据
         public bool SetLevel(int levelIDValue, string levelName, double levelElevation, string type)
         {
-            try
+            using (Transaction transaction = new Transaction(m_docment, "SetLevel"))
             {
-                ElementId levelId = new ElementId(levelIDValue);
-                Level level = RevitVersionFuncs.GetElement(m_docment,levelId) as Level;
-                Parameter p = level.get_Parameter(BuiltInParameter.LEVEL_ELEV);
-                p.SetValueString(levelElevation.ToString());
-                level.Name = levelName;
+                try
+                {
+                    transaction.Start();
 
-                //改变层样式
-                LevelType newType = RevitVersionFuncs.GetElement(m_docment,GetLevelTypeId(type)) as LevelType;
-                level.ChangeLevelType(newType);
-                return true;
-            }
-            catch (Exception ex)
-            {
-                return false;
+                    ElementId levelId = new ElementId(levelIDValue);
+                    Level level = RevitVersionFuncs.GetElement(m_docment,levelId) as Level;
+                    Parameter p = level.get_Parameter(BuiltInParameter.LEVEL_ELEV);
+                    p.SetValueString(levelElevation.ToString());
+                    level.Name = levelName;
+
+                    //改变层样式
+                    LevelType newType = RevitVersionFuncs.GetElement(m_docment,GetLevelTypeId(type)) as LevelType;
+                    level.ChangeLevelType(newType);
+
+                    transaction.Commit();
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    transaction.RollBack();
+                    return false;
+                }
             }
         }
 
@@ -352,9 +360,13 @@ namespace RENSANOR
                     p.SetValueString(levelElevation.ToString());
                     level.Name = levelName;
 
-                    //改变层样式
-                    LevelType newType = RevitVersionFuncs.GetElement(m_docment,GetLevelTypeId(type)) as LevelType;
-                    level.ChangeLevelType(newType);
+                    //改变层样式（项目中没有该样式时保留默认样式）
+                    ElementId typeId = GetLevelTypeId(type);
+                    if (typeId != null)
+                    {
+                        LevelType newType = RevitVersionFuncs.GetElement(m_docment, typeId) as LevelType;
+                        level.ChangeLevelType(newType);
+                    }
 
                     //创建相对应的plan!
                     ViewPlan pView = RevitVersionFuncs.NewViewPlan(m_docment, levelName, level, ViewPlanType.FloorPlan);
@@ -376,6 +388,7 @@ namespace RENSANOR
                 catch
                 {
                     transaction.RollBack();
+                    ycl.YCMessageBox.Show("楼层" + levelName + "创建失败！");
                 }
             }
         }
@@ -511,7 +524,7 @@ namespace RENSANOR
                         ds.Name = tbName.Text;
                         ds.Elevation = Convert.ToDouble(tbEle.Text);
                         ds.LevelHeight = Convert.ToDouble(tbHeight.Text);
-                        ds.Type = cmbSymType.SelectedItem.ToString();
+                        ds.Type = cmbSymType.Text;
 
                         if (this.orignalLevelIds.Contains(ds.LevelIDValue) && (!modifiedLevelIds.Contains(ds.LevelIDValue)))
                         {//原始的数据,做修改标记
@@ -899,20 +912,16 @@ namespace RENSANOR
                 ycl.YCMessageBox.Show("请先在楼层列表中选定要删除的楼层！");
                 return;
             }
-            if (1 == systemLevelsDatum.Count)
-            {
+            if (lvLevels.SelectedItems.Count == systemLevelsDatum.Count)
+            {//至少留下一层
                 ycl.YCMessageBox.Show("不允许删除唯一的楼层！");
                 return;
             }
 
-            List<LevelsDataSource> removedItems = new List<LevelsDataSource>();
-            int index = 0;
+            //先检查全部选中楼层，再做改动
             for (int i = 0; i < lvLevels.SelectedItems.Count; i++)
             {
-                index = lvLevels.SelectedItems[i].Index;
-                LevelsDataSource ds = systemLevelsDatum.ElementAt(index);
-
-
+                LevelsDataSource ds = systemLevelsDatum.ElementAt(lvLevels.SelectedItems[i].Index);
                 if (AssistFunc.GetCurrentViewType(m_docment) == ViewType.FloorPlan)
                 {
                     if (ds.LevelIDValue == AssistFunc.GetCurrentViewLevel(m_docment).Id.IntegerValue)
@@ -921,6 +930,14 @@ namespace RENSANOR
                         return;
                     }
                 }
+            }
+
+            List<LevelsDataSource> removedItems = new List<LevelsDataSource>();
+            int index = 0;
+            for (int i = 0; i < lvLevels.SelectedItems.Count; i++)
+            {
+                index = lvLevels.SelectedItems[i].Index;
+                LevelsDataSource ds = systemLevelsDatum.ElementAt(index);
 
                 if (newCreateLevels.Contains(ds))// 唯一的新建楼层就是当前添加的或本次新建！
                 {
@@ -980,20 +997,22 @@ namespace RENSANOR
         private void btnOK_Click(object sender, EventArgs e)
         {
             this.Close();
-            Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(m_docment, "DeleteLevel");
-
-            try
+            using (Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(m_docment, "DeleteLevel"))
             {
-                transaction.Start();
-                foreach (int id in deletedLevelIds)
+                try
                 {
-                    DeleteLevel(id);
+                    transaction.Start();
+                    foreach (int id in deletedLevelIds)
+                    {
+                        DeleteLevel(id);
+                    }
+                    transaction.Commit();
                 }
-                transaction.Commit();
-            }
-            catch
-            {
-                transaction.RollBack();
+                catch
+                {
+                    transaction.RollBack();
+                    ycl.YCMessageBox.Show("删除楼层失败！");
+                }
             }
 
             List<LevelsDataSource> sameIDLayerList = new List<LevelsDataSource>();

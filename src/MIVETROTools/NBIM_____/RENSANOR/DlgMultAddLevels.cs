@@ -127,7 +127,7 @@ namespace RENSANOR
                         Name = tbBefore.Text + tbAfter.Text,
                         Elevation = type == 0 ? startEle + Convert.ToDouble(tbDefaultH.Text) : startEle - Convert.ToDouble(tbDefaultH.Text),
                         LevelHeight = Convert.ToDouble(tbDefaultH.Text),
-                        Type = cmbSymType.SelectedItem.ToString(),
+                        Type = cmbSymType.Text,//没有可选的标头样式时为空，新楼层取默认样式
                     };
                     newLevelsDatum.Add(lds);
                 }
@@ -194,7 +194,7 @@ namespace RENSANOR
                         lds.Name = tbBefore.Text + ChangeUndergroundLevelName(strNumber) + tbAfter.Text;
                         lds.Elevation = startEle - Convert.ToDouble(tbDefaultH.Text) * i_level;
                         lds.LevelHeight = Convert.ToDouble(tbDefaultH.Text);
-                        lds.Type = cmbSymType.SelectedItem.ToString();
+                        lds.Type = cmbSymType.Text;
                         newLevelsDatum.Add(lds);
                     }
                 }
@@ -223,7 +223,10 @@ namespace RENSANOR
             }
             tbSameNum.Text = Properties.Settings.Default.NLSameNum.ToString();
             tbDefaultH.Text = Properties.Settings.Default.NLHeight.ToString();
-            cmbSymType.SelectedIndex = Properties.Settings.Default.NLSymType;
+            if (Properties.Settings.Default.NLSymType < cmbSymType.Items.Count)
+            {
+                cmbSymType.SelectedIndex = Properties.Settings.Default.NLSymType;
+            }
             if (m_IsChinese)
             {
                 cbIndexUseCN.Checked = true;
