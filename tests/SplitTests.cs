@@ -168,7 +168,7 @@ namespace RENSANOR.Tests
                 App.TeighaServices.TeighaServicesInstance.InitTeighaService(true);
                 try
                 {
-                    DWG2RevitLevelConfigForm.b = false;
+                    DWG2RevitLevelConfigForm.DrawingLoaded = false;
                     Ui.Answer(answers);
                     using (DWG2RevitLevelConfigForm form = new DWG2RevitLevelConfigForm(Ui.NewDocument(), strPath.Replace('/', '\\')))
                     {

@@ -225,7 +225,7 @@ namespace RENSANOR.Tests
                 App.TeighaServices.TeighaServicesInstance.InitTeighaService(true);
                 try
                 {
-                    DWG2RevitLevelConfigForm.b = false;
+                    DWG2RevitLevelConfigForm.DrawingLoaded = false;
                     Ui.Answer(Ui.Click("Yes"));
                     using (DWG2RevitLevelConfigForm form = new DWG2RevitLevelConfigForm(data, Ui.SamplePath.Replace('/', '\\')))
                     {

@@ -24,7 +24,7 @@ namespace RENSANOR
                         return Result.Cancelled;
                     }
                     // 每次运行都重新加载图纸
-                    DWG2RevitLevelConfigForm.b = false;
+                    DWG2RevitLevelConfigForm.DrawingLoaded = false;
                     // 窗口按“\”拆分图纸路径
                     using (DWG2RevitLevelConfigForm dlg = new DWG2RevitLevelConfigForm(commandData, dlgOpen.FileName.Replace('/', '\\')))
                     {

@@ -35,13 +35,13 @@ namespace RENSANOR
         /// <summary>
         /// 图纸数据是否已加载标识。
         /// </summary>
-        private static bool m_b = false;
+        private static bool m_bDrawingLoaded = false;
 
         /// <summary>
         /// 图纸数据是否已加载标识。
         /// </summary>
 
-        public static bool b { set { m_b = value; } }
+        public static bool DrawingLoaded { set { m_bDrawingLoaded = value; } }
 
         /// <summary>
         /// 操作是否取消标识。
@@ -164,7 +164,7 @@ namespace RENSANOR
             this.m_doc = cmdData.Application.ActiveUIDocument.Document;
             this.m_OdDbDataBasePath = OdDbDataBasePath;
             bOK = true;
-            if (!m_b)
+            if (!m_bDrawingLoaded)
             {
                 using (DWGDataManager dataManager = new DWGDataManager(cmdData))
                 {
@@ -203,7 +203,7 @@ namespace RENSANOR
                     this.InitBlockFrame(this.m_viewSingleDrawing);
 
                     #endregion 预览窗口中加载图., 控件使用TableLayoutPanel的界面布局。
-                    m_b = true;
+                    m_bDrawingLoaded = true;
                 }
             }
         }
@@ -241,7 +241,7 @@ namespace RENSANOR
             // 设置窗口左、上、右、下方空间为0
             view.Margin = new Padding(0);
 
-            if (!m_b)
+            if (!m_bDrawingLoaded)
             {
                 // 在父布局容器中添加指定的图纸预览窗口
                 tableLayoutPanel.Controls.Add(view);
@@ -256,7 +256,7 @@ namespace RENSANOR
         /// <param name="view"></param>
         public void InitBlockFrame(DwgPreviewLib.DwgPreview view)
         {
-            using (((OdGsDevice)view._hDevice).viewAt(0))
+            using (view._hDevice.viewAt(0))
             {
                 view.Invalidate();
             }
@@ -306,8 +306,8 @@ namespace RENSANOR
             {
                 for (int i = 0; i < lstView.Count; i++)
                 {
-                    View list = lstView[i];
-                    Parameter param = list.GetParameter("视图分类-子");
+                    View view = lstView[i];
+                    Parameter param = view.GetParameter("视图分类-子");
                     if (param == null) { continue; }
                     string strValue = param.AsString();
                     if (strValue == "02出图")
@@ -357,7 +357,7 @@ namespace RENSANOR
             {
                 foreach (OdDbCurve cv in this.m_lstOdGiDrawable)
                 {
-                    bool bErase = this.m_gsView.erase(cv);
+                    this.m_gsView.erase(cv);
                     cv.Dispose();
                 }
                 this.m_lstOdGiDrawable.Clear();  //清空集合。
@@ -366,8 +366,8 @@ namespace RENSANOR
             {
                 this.m_gsModelBlockFrame.Dispose();  //释放上一次的图框模型。
             }
-            this.m_gsModelBlockFrame = ((OdGsDevice)view._hDevice).createModel();
-            this.m_gsView = ((OdGsDevice)view._hDevice).viewAt(0);
+            this.m_gsModelBlockFrame = view._hDevice.createModel();
+            this.m_gsView = view._hDevice.viewAt(0);
             OdCmEntityColor color = new OdCmEntityColor(255, 0, 0);
             LineWeight lineWeight = LineWeight.kLnWt030;
 
@@ -429,7 +429,7 @@ namespace RENSANOR
             }
         }
 
-        public void BindingViewInfosAndUpdateDataShow1(List<ViewBindingDWG> lstView)
+        public void RebindingViewInfosAndUpdateDataShow(List<ViewBindingDWG> lstView)
         {
             this.lvwFloorAndDrawing.Items.Clear();
             for (int i = 1; i <= lstView.Count; i++)
@@ -474,12 +474,12 @@ namespace RENSANOR
         {
             if (m_gsModelBlockFrame != null)
             {
-                ((OdRxObject)m_gsModelBlockFrame).Dispose();
+                m_gsModelBlockFrame.Dispose();
                 m_gsModelBlockFrame = null;
             }
             if (m_cvClone != null)
             {
-                ((OdRxObject)m_cvClone).Dispose();
+                m_cvClone.Dispose();
                 m_cvClone = null;
             }
         }
@@ -688,7 +688,6 @@ namespace RENSANOR
                 if (barForm.IsDisposed || barForm.m_stopTag) { return; }
                 barForm.RefreshProgressBar();
                 ElementId elemIdDWG = null;
-                DWGImportOptions options = new DWGImportOptions();
 
                 if (DWG2RevitLevelConfigForm.m_lstView[i].m_viewImpDWGInfo == null)
                 {
@@ -699,7 +698,6 @@ namespace RENSANOR
                     try
                     {
                         tran.Start();
-                        string viewName = DWG2RevitLevelConfigForm.m_lstView[i].m_view.Name;
                         string impPath = DWG2RevitLevelConfigForm.m_lstView[i].m_viewImpDWGInfo.m_strDWGPath;
                         this.m_doc.Link(impPath, this.SetDWGImportOptions(), DWG2RevitLevelConfigForm.m_lstView[i].m_view, out elemIdDWG);
                         OdGePoint3d geDrawingCenterPoint = DWG2RevitLevelConfigForm.m_lstView[i].m_viewImpDWGInfo.m_ArPoint3d[0];
@@ -724,7 +722,7 @@ namespace RENSANOR
             //保存为自定义保存路径（指定保存拆分为图纸）。
             if (bSaveDefault)
             {
-                #region MyRegion
+                #region 复制图纸为图名
 
                 try
                 {
@@ -743,8 +741,6 @@ namespace RENSANOR
                         }
                         lstImpName.Add(strTmpDrawName);
 
-                        FileInfo info1 = new FileInfo(info.m_strDWGPath);
-
                         string strNewDrawFilePath = this.m_strAimSaveFilePath + @"\" + strTmpDrawName + ".dwg";
 
                         File.Copy(info.m_strDWGPath, strNewDrawFilePath);  //已链接的图纸留在原处，复制一份为图名。
@@ -755,7 +751,7 @@ namespace RENSANOR
                     YCMessageBox.Show("保存拆分的图纸失败！");
                 }
 
-                #endregion MyRegion
+                #endregion 复制图纸为图名
             }
             else
             {
@@ -972,8 +968,8 @@ namespace RENSANOR
             StringBuilder sb = new StringBuilder();
             try
             {
-                char[] Arr1 = strDrawName.ToCharArray();
-                foreach (char ch in Arr1)
+                char[] arChars = strDrawName.ToCharArray();
+                foreach (char ch in arChars)
                 {
                     if (this.IsNumberic(ch))
                     {
@@ -1182,7 +1178,7 @@ namespace RENSANOR
 
                 int nIndex = 0;
 
-                bool b = false;
+                bool bFound = false;
                 for (int i = 0; i < this.m_lstViewDWGInfo.Count; i++)
                 {
                     OdGePoint3d[] geDrawingCorners = this.m_lstViewDWGInfo[i].m_ArPoint3d;
@@ -1195,11 +1191,11 @@ namespace RENSANOR
                     if (geMousePointWorld.x > dbXMin && geMousePointWorld.x < dbXMax && geMousePointWorld.y > dbYMin && geMousePointWorld.y < dbYMax)
                     {
                         nIndex = i;
-                        b = true;
+                        bFound = true;
                         break;
                     }
                 }
-                if (!b) { return; }
+                if (!bFound) { return; }
                 this.lvwDrawingList.Items[nIndex].Selected = true;
                 this.lvwDrawingList.Items[nIndex].Checked = true;
             }

@@ -209,7 +209,7 @@ namespace RENSANOR
                 ICollection<Element> elems = levelCollector.OfClass(typeof(Level)).ToElements();
                 for (int i = 0; i < elems.Count; i++)
                 {
-                    Level lvl = (elems.ElementAt(i) as Element) as Level;
+                    Level lvl = elems.ElementAt(i) as Level;
                     LevelsDataSource curLevelInfo = new LevelsDataSource();
                     curLevelInfo.LevelIDValue = lvl.Id.IntegerValue;
                     curLevelInfo.Name = lvl.Name;
@@ -482,7 +482,7 @@ namespace RENSANOR
         //应用
         private void btnApply_Click(object sender, EventArgs e)
         {
-            if (!tbHeight.ReadOnly && !Assist.StringUtil.isNumberic2(tbHeight.Text))
+            if (!tbHeight.ReadOnly && !Assist.StringUtil.IsPositiveReal(tbHeight.Text))
             {
                 ycl.YCMessageBox.Show("楼层高度只能是正实数！");
                 tbHeight.Focus();
@@ -1042,10 +1042,9 @@ namespace RENSANOR
             }
 
             {
-                string strFullDwgFilePath = YC.LIB.Product.UserDataLocation + "\\图纸预处理\\All.dwg";
-                DWG2RevitLevelConfigForm.b = true;
-                var vvv = m_form.GetDocSortValidViews();
-                m_form.BindingViewInfosAndUpdateDataShow1(vvv);
+                DWG2RevitLevelConfigForm.DrawingLoaded = true;
+                var lstView = m_form.GetDocSortValidViews();
+                m_form.RebindingViewInfosAndUpdateDataShow(lstView);
             }
         }
         //选中项改变
