@@ -99,9 +99,9 @@ namespace RENSANOR
                 Process currentProcess = Process.GetCurrentProcess();
                 IntPtr activeDocHandle = currentProcess.MainWindowHandle;
 
-                YCWindowHandle winService11 = new YCWindowHandle(activeDocHandle);
+                YCWindowHandle windowHandle = new YCWindowHandle(activeDocHandle);
                 m_dlgProgress = new YCLIB.ProgressBar.ProgressBarForm(pbMaximum, "正在读取图纸……", ProgressBarStyle.Blocks, true, false, false);
-                m_dlgProgress.Show(winService11);
+                m_dlgProgress.Show(windowHandle);
                 m_dlgProgress.RefreshProgressBar();
                 progress++;
                 if (m_dlgProgress.IsDisposed && m_dlgProgress.m_stopTag)
@@ -177,7 +177,7 @@ namespace RENSANOR
                 /* 解析 */
                 m_dlgProgress.Dispose();
                 m_dlgProgress = new YCLIB.ProgressBar.ProgressBarForm(2 + lstBlocks.Count, "正在解析图纸……", ProgressBarStyle.Blocks, true, false, false);
-                m_dlgProgress.Show(winService11);
+                m_dlgProgress.Show(windowHandle);
 
                 List<LoopInfo> loops = new List<LoopInfo>();
 
@@ -258,7 +258,7 @@ namespace RENSANOR
         public List<ViewImpDWGInfo> ExportBlockFrameDatabase2Files(List<LoopInfo> lstLoopsEdge, string OdDbDataBasePath, out string AimSaveFilePath)
         {
             AimSaveFilePath = string.Empty;
-            List<ViewImpDWGInfo> lstRetPt3ds = new List<ViewImpDWGInfo>();
+            List<ViewImpDWGInfo> lstViewInfo = new List<ViewImpDWGInfo>();
             //获取图框
             lstLoopsEdge.Sort((LoopInfo x, LoopInfo y) =>
             {
@@ -280,7 +280,7 @@ namespace RENSANOR
             List<FrameInfo> lstFrameData = new List<FrameInfo>();
             if (!GetFrameInfo(ref lstFrameData, lstLoopsEdge))
             {
-                return lstRetPt3ds;
+                return lstViewInfo;
             }
             List<OdDbObjectIdArray> lstObjIdWblock = new List<OdDbObjectIdArray>();
             ProgressBarForm progressBar = new ProgressBarForm(lstFrameData.Count);
@@ -318,23 +318,22 @@ namespace RENSANOR
                 {
                     nIndex++;
                     m_dbResult = null;
-                    ViewImpDWGInfo retPt3d = new ViewImpDWGInfo();
+                    ViewImpDWGInfo viewInfo = new ViewImpDWGInfo();
                     // 模拟选择对象 
                     Teigha.TD.OdDbSelectionSet selectionSet = Teigha.TD.OdDbSelectionSet.select(m_db.activeViewportId(), lstFrameData[i].Pt3d, Teigha.Core.OdDbVisualSelection.Mode.kWPoly);
-                    OdDbObjectIdArray arrot = selectionSet.objectIdArray();
-                    lstObjIdWblock.Add(arrot);
-                    Teigha.Core.OdGePoint3d basePoint = m_db.getINSBASE();
-                    m_dbResult = m_db.wblock(arrot, m_db.getINSBASE());
+                    OdDbObjectIdArray idsInFrame = selectionSet.objectIdArray();
+                    lstObjIdWblock.Add(idsInFrame);
+                    m_dbResult = m_db.wblock(idsInFrame, m_db.getINSBASE());
                     m_strBlockFramePath = SaveFilePath + "图纸" + nIndex.ToString() + ".dwg";
 
                     m_dbResult.writeFile(m_strBlockFramePath, SaveType.kDwg, m_db.originalFileVersion(), false);
                     m_dbResult.Dispose();
 
-                    retPt3d.m_ArPoint3d = lstFrameData[i].Pt3d;
-                    retPt3d.m_lstCurve = lstFrameData[i].lstCurve;
-                    retPt3d.m_strDWGPath = m_strBlockFramePath;
-                    retPt3d.m_strDWGName = lstFrameData[i].DrawingName;
-                    lstRetPt3ds.Add(retPt3d);
+                    viewInfo.m_ArPoint3d = lstFrameData[i].Pt3d;
+                    viewInfo.m_lstCurve = lstFrameData[i].lstCurve;
+                    viewInfo.m_strDWGPath = m_strBlockFramePath;
+                    viewInfo.m_strDWGName = lstFrameData[i].DrawingName;
+                    lstViewInfo.Add(viewInfo);
                     progressBar.setProgressBar();
                 }
                 progressBar.Close();
@@ -350,16 +349,15 @@ namespace RENSANOR
             AimSaveFilePath = SaveFilePath;
             #region 保存所有块引用成CAD文件
             m_dbResult = null;
-            ViewImpDWGInfo retPt3d1 = new ViewImpDWGInfo();
-            OdDbObjectIdArray arrotAll = new OdDbObjectIdArray();
+            OdDbObjectIdArray idsAll = new OdDbObjectIdArray();
             foreach (var i in lstObjIdWblock)
             {
                 foreach (var j in i)
                 {
-                    arrotAll.Add(j);
+                    idsAll.Add(j);
                 }
             }
-            m_dbResult = m_db.wblock(arrotAll, m_db.getINSBASE());
+            m_dbResult = m_db.wblock(idsAll, m_db.getINSBASE());
             m_dbResult.setLWDISPLAY(true);
             OdDbBlockTableRecord modelSpace = m_dbResult.getModelSpaceId().openObject(OpenMode.kForWrite) as OdDbBlockTableRecord;
             m_strBlockFramePath = SaveFilePath + "All.dwg";
@@ -367,7 +365,7 @@ namespace RENSANOR
             m_dbResult.writeFile(m_strBlockFramePath, SaveType.kDwg, m_db.originalFileVersion(), false);
 
             #endregion
-            return lstRetPt3ds;
+            return lstViewInfo;
         }
 
         public void Dispose()
@@ -479,7 +477,7 @@ namespace RENSANOR
                     OdDbDictionaryIterator dictionaryIterator = dictionary.newIterator();
                     for (; false == dictionaryIterator.done(); dictionaryIterator.next())
                     {
-                        OdRxObject oldEntityPtr = (OdRxObject)dictionaryIterator.getObject();
+                        OdRxObject oldEntityPtr = dictionaryIterator.getObject();
                         if (oldEntityPtr is OdDbProxyObject)
                         {
                             bNeedEraseDictionary = true;
@@ -574,8 +572,8 @@ namespace RENSANOR
                         Autodesk.Revit.DB.XYZ temNoraml = (tem - temEnd).Normalize();
                         Autodesk.Revit.DB.XYZ temPreNorNormalize = (tem - frameCurvePrevious.GetEndPoint(0)).Normalize();
 
-                        Autodesk.Revit.DB.XYZ temDenominator = tem + temNoraml * m_dSelectRangeExpand + temPreNorNormalize * m_dSelectRangeExpand;
-                        temPoint3D[i] = new Teigha.Core.OdGePoint3d(temDenominator.X, temDenominator.Y, temDenominator.Z);
+                        Autodesk.Revit.DB.XYZ temExpandPoint = tem + temNoraml * m_dSelectRangeExpand + temPreNorNormalize * m_dSelectRangeExpand;
+                        temPoint3D[i] = new Teigha.Core.OdGePoint3d(temExpandPoint.X, temExpandPoint.Y, temExpandPoint.Z);
 
                         Teigha.Core.OdGePoint3d temPointStart = new Teigha.Core.OdGePoint3d(tem.X, tem.Y, 0);
                         Teigha.Core.OdGePoint3d temPointEnd = new Teigha.Core.OdGePoint3d(temEnd.X, temEnd.Y, 0);
@@ -615,13 +613,13 @@ namespace RENSANOR
                     continue;
                 }
 
-                List<OdDbLine> odDbLines2;
-                List<OdDbBlockReference> odDbBlocks2;
-                List<List<OdDbLine>> odDbPolyLines2;
-                GetEntitisByBlock(odDbBlockRef, mtr, nDeepth, out odDbLines2, out odDbBlocks2, out odDbPolyLines2);
+                List<OdDbLine> odDbLines;
+                List<OdDbBlockReference> odDbBlocks;
+                List<List<OdDbLine>> odDbPolyLines;
+                GetEntitisByBlock(odDbBlockRef, mtr, nDeepth, out odDbLines, out odDbBlocks, out odDbPolyLines);
 
                 /* 多段线转成环 */
-                foreach (var item in odDbPolyLines2)
+                foreach (var item in odDbPolyLines)
                 {
                     List<Curve> loop = new List<Curve>();
 
@@ -642,7 +640,7 @@ namespace RENSANOR
 
 
                 List<List<Curve>> loopsLines = new List<List<Curve>>();
-                if (SearchLoopByLines(odDbLines2, ref loopsLines))
+                if (SearchLoopByLines(odDbLines, ref loopsLines))
                 {
                     foreach (var item in loopsLines)
                     {
@@ -652,9 +650,9 @@ namespace RENSANOR
                 }
 
 
-                List<LoopInfo> loopsTemByBlock0;
-                GetLoopsByBlocks(mtr, odDbBlocks2, nDeepth, out loopsTemByBlock0);
-                lstLoopByBlocks.AddRange(loopsTemByBlock0);
+                List<LoopInfo> loopsTemByBlock;
+                GetLoopsByBlocks(mtr, odDbBlocks, nDeepth, out loopsTemByBlock);
+                lstLoopByBlocks.AddRange(loopsTemByBlock);
 
                 if (nDeepth == 1)
                 {
@@ -760,9 +758,9 @@ namespace RENSANOR
             }
             else if (entity.GetType() == typeof(OdDbText))
             {
-                OdDbText OdDbText = OdDbText.cast(entity);
-                OdDbText OdDbTextClone = (OdDbText)OdDbText.clone();
-                TextInfo tempInfo = new TextInfo(OdDbTextClone, nDepth, matrix);
+                OdDbText odDbText = OdDbText.cast(entity);
+                OdDbText odDbTextClone = (OdDbText)odDbText.clone();
+                TextInfo tempInfo = new TextInfo(odDbTextClone, nDepth, matrix);
                 lstTextInfo.Add(tempInfo);
             }
             else if (entity.GetType() == typeof(OdDbMText))
@@ -920,9 +918,9 @@ namespace RENSANOR
 
         private bool SearchLoopByLines(List<OdDbLine> lstLines, ref List<List<Curve>> loops)
         {
-            List<Pole2D> lstLinesTem1 = new List<Pole2D>();
+            List<Pole2D> lstPoles = new List<Pole2D>();
             int nAmount = 0;
-            const int m_nLinesAmount = 400;
+            const int nMaxLinesAmount = 400;
             foreach (var nl in lstLines)
             {
                 if (nl.GetType() != typeof(OdDbLine))
@@ -930,7 +928,7 @@ namespace RENSANOR
                     continue;
                 }
                 nAmount++;
-                if (nAmount > m_nLinesAmount)
+                if (nAmount > nMaxLinesAmount)
                 {
                     break;
                 }
@@ -945,10 +943,10 @@ namespace RENSANOR
                     end,
                     0,
                     0);
-                lstLinesTem1.Add(pole);
+                lstPoles.Add(pole);
             }
             StructureLoopSearcher structureLoopSearcher = new StructureLoopSearcher(m_cmdData);
-            structureLoopSearcher.GetFullFloorEdgeLoops(lstLinesTem1, out loops);
+            structureLoopSearcher.GetFullFloorEdgeLoops(lstPoles, out loops);
 
             if (loops.IsEmpty())
             {

@@ -463,10 +463,10 @@ namespace RENSANOR
 
             // 获取角度范围控制
             var xAngle = xRefPara.Element("Angle");
-            string str0 = xAngle.Attribute("start").Value;
-            double.TryParse(str0, out m_dStartAngle);
-            string str1 = xAngle.Attribute("end").Value;
-            double.TryParse(str1, out m_dEndAngle);
+            string strStart = xAngle.Attribute("start").Value;
+            double.TryParse(strStart, out m_dStartAngle);
+            string strEnd = xAngle.Attribute("end").Value;
+            double.TryParse(strEnd, out m_dEndAngle);
         }
 
         #endregion
