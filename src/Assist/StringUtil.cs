@@ -12,7 +12,7 @@ namespace Assist
         /// </summary>
         /// <param name="str">字符串</param>
         /// <returns></returns>
-        public static bool isNumberic1(string str)
+        public static bool IsPositiveInteger(string str)
         {
             int n;
             return Regex.IsMatch(str, "^[0-9]+$") && int.TryParse(str, out n) && n > 0;
@@ -23,7 +23,7 @@ namespace Assist
         /// </summary>
         /// <param name="str">字符串</param>
         /// <returns></returns>
-        public static bool isNumberic2(string str)
+        public static bool IsPositiveReal(string str)
         {
             double d;
             return Regex.IsMatch(str, @"^([0-9]+\.?[0-9]*|\.[0-9]+)$") && double.TryParse(str, out d) && d > 0;

@@ -98,12 +98,12 @@ namespace RENSANOR
             }
 
 
-            if (Assist.StringUtil.isNumberic2(tbDefaultH.Text) == false)
+            if (Assist.StringUtil.IsPositiveReal(tbDefaultH.Text) == false)
             {
                 YCLIB.Controls.YCMessageBox.Show("楼层高度只能是正实数！");
                 tbDefaultH.Focus();
             }
-            else if (Assist.StringUtil.isNumberic1(tbSameNum.Text) == false)
+            else if (Assist.StringUtil.IsPositiveInteger(tbSameNum.Text) == false)
             {
                 YCLIB.Controls.YCMessageBox.Show("楼层数量只能为正整数！");
                 tbSameNum.Focus();
@@ -133,18 +133,18 @@ namespace RENSANOR
                 }
                 else
                 {
-                    bool dispear;
+                    bool bSkipZero;
                     if (type == 0)
                     {
-                        dispear = Convert.ToInt32(tbStartNum.Text) < 0 && Convert.ToInt32(tbSameNum.Text) + Convert.ToInt32(tbStartNum.Text) > 0;
+                        bSkipZero = Convert.ToInt32(tbStartNum.Text) < 0 && Convert.ToInt32(tbSameNum.Text) + Convert.ToInt32(tbStartNum.Text) > 0;
                     }
                     else if (type == 1)
                     {
-                        dispear = Convert.ToInt32(tbStartNum.Text) > 0 && Convert.ToInt32(tbSameNum.Text) - Convert.ToInt32(tbStartNum.Text) > 0;
+                        bSkipZero = Convert.ToInt32(tbStartNum.Text) > 0 && Convert.ToInt32(tbSameNum.Text) - Convert.ToInt32(tbStartNum.Text) > 0;
                     }
                     else
                     {
-                        dispear = false;
+                        bSkipZero = false;
                     }
                     
                     // 相同楼层数量
@@ -153,7 +153,7 @@ namespace RENSANOR
                     // 当前编号
                     int crtLevelsNumber = type == 0 ? Convert.ToInt32(tbStartNum.Text) + sameNum - 1 : Convert.ToInt32(tbStartNum.Text);
                     // 从 1层--》2层编号会跳过0层，需要进行处理，并且编号为0不显示
-                    if (dispear && type == 0)
+                    if (bSkipZero && type == 0)
                     {
                         crtLevelsNumber++;
                     }
@@ -170,7 +170,7 @@ namespace RENSANOR
                     for (int i_level = 0; i_level < sameNum; i_level++)
                     {
                         LevelsDataSource lds = new LevelsDataSource();
-                        if (dispear)
+                        if (bSkipZero)
                         {
                             numberIndex = crtLevelsNumber - i_level;
                             if (numberIndex <= 0)
@@ -325,13 +325,13 @@ namespace RENSANOR
         {
             try
             {
-                string strPrefix = tbStartNum.Text;
+                string strNumber = tbStartNum.Text;
                 if (cbIndexUseCN.Checked)
                 {
-                    strPrefix = ArabicNumeralsConvertChineseDigitalKit.NumToChn(tbStartNum.Text);
+                    strNumber = ArabicNumeralsConvertChineseDigitalKit.NumToChn(tbStartNum.Text);
                 }
-                strPrefix = ChangeUndergroundLevelName(strPrefix);
-                lblPreview.Text = "层名预览：" + tbBefore.Text + strPrefix + tbAfter.Text;
+                strNumber = ChangeUndergroundLevelName(strNumber);
+                lblPreview.Text = "层名预览：" + tbBefore.Text + strNumber + tbAfter.Text;
             }
             catch
             {

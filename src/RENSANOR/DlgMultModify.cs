@@ -81,7 +81,7 @@ namespace RENSANOR
         {
             if (rbHeight.Checked)
             {
-                if (!Assist.StringUtil.isNumberic2(tbHeight.Text))
+                if (!Assist.StringUtil.IsPositiveReal(tbHeight.Text))
                 {
                     ycl.YCMessageBox.Show("楼层高度只能是正实数！");
                     tbHeight.Focus();
