@@ -155,8 +155,6 @@ namespace DwgPreviewLib
                 {
                     if (properties.has("WindowHWND"))
                         properties.putAt("WindowHWND", new OdRxVariantValue(this.Handle.ToInt32()));
-                    if (properties.has("WindowHWND"))
-                        properties.putAt("WindowHWND", new OdRxVariantValue(this.Handle.ToInt32()));
                     if (properties.has("WindowHDC"))
                         properties.putAt("WindowHDC", new OdRxVariantValue(_graphics.GetHdc().ToInt32()));
                     if (properties.has("DoubleBufferEnabled"))
@@ -301,12 +299,12 @@ namespace DwgPreviewLib
 
                 OdGePoint3d planeYAxis = target + upVector;
 
-                OdGeMatrix3d deviceToWorldMatrix = pView.worldToDeviceMatrix();
-                planeXAxis.transformBy(deviceToWorldMatrix);
-                planeYAxis.transformBy(deviceToWorldMatrix);
-                planeOrigin.transformBy(deviceToWorldMatrix);
-                double xAmount = (double)((screenPoint.x - planeOrigin.x) / (planeXAxis.x - planeOrigin.x));
-                double yAmount = (double)((screenPoint.y - planeOrigin.y) / (planeYAxis.y - planeOrigin.y));
+                OdGeMatrix3d worldToDeviceMatrix = pView.worldToDeviceMatrix();
+                planeXAxis.transformBy(worldToDeviceMatrix);
+                planeYAxis.transformBy(worldToDeviceMatrix);
+                planeOrigin.transformBy(worldToDeviceMatrix);
+                double xAmount = (screenPoint.x - planeOrigin.x) / (planeXAxis.x - planeOrigin.x);
+                double yAmount = (screenPoint.y - planeOrigin.y) / (planeYAxis.y - planeOrigin.y);
                 result = target + xAxis * xAmount + upVector * yAmount;
             }
             return result;
@@ -361,7 +359,7 @@ namespace DwgPreviewLib
             OdGePoint3d pointLeftCAD = getWorldCoordinateByScreen(new OdGePoint2d(0, 0));
             OdGePoint3d pointRightCAD = getWorldCoordinateByScreen(new OdGePoint2d(distance, 0));
 
-            double dLengthCAD = (double)(pointRightCAD.distanceTo(pointLeftCAD));
+            double dLengthCAD = pointRightCAD.distanceTo(pointLeftCAD);
             double dScaleCADToScreen = dLengthCAD / distance;
 
             return dScaleCADToScreen;
@@ -626,7 +624,7 @@ namespace DwgPreviewLib
                 this.Cursor = Cursors.WaitCursor;
 
                 OdDbObject objectFinded = m_idEnt.openObject();
-                testedObject = OdDbEntity.cast((OdRxObject)objectFinded);
+                testedObject = OdDbEntity.cast(objectFinded);
                 ss.clear();
 
                 return true;
@@ -674,7 +672,7 @@ namespace DwgPreviewLib
             return uiStatus;
         }
 
-        public EUiStatus pickElements(ref List<OdDbObjectId> lstMainPipeSelectionObjectId)
+        public EUiStatus pickElements(ref List<OdDbObjectId> lstSelectionObjectId)
         {
             m_lstTempObjectId = new List<OdDbObjectId>();
             EUiStatus uiStatus = EUiStatus.eOk;
@@ -691,7 +689,7 @@ namespace DwgPreviewLib
                         if (!IsContains(entPick.objectId()))
                         {
                             m_lstTempObjectId.Add(entPick.objectId());
-                            lstMainPipeSelectionObjectId = m_lstTempObjectId;
+                            lstSelectionObjectId = m_lstTempObjectId;
                             YCMessageBox.Show("选中图层为: " + OdDbEntity.cast(entPick).layer()+" ,请继续选择或退出");
                         }
                         else
@@ -898,7 +896,7 @@ namespace DwgPreviewLib
                     return;
                 }
 
-                OdDbEntity ent = OdDbEntity.cast((OdRxObject)objectHightlight);
+                OdDbEntity ent = OdDbEntity.cast(objectHightlight);
                 if (ent != null)
                 {
                     ent.highlight(bHighlight);
@@ -948,11 +946,11 @@ namespace DwgPreviewLib
             return now;
         }
 
-        public static void SetOffLayer(OdDbEntity layer, bool bIsOff)
+        public static void SetOffLayer(OdDbEntity entity, bool bIsOff)
         {
             var memT = MemoryManager.GetMemoryManager();
             var trans = memT.StartTransaction();
-            OdDbObjectId layerId = layer.layerId();
+            OdDbObjectId layerId = entity.layerId();
             OdDbLayerTableRecord layerTableRecord = layerId.openObject(OpenMode.kForWrite) as OdDbLayerTableRecord;
             if (layerTableRecord != null)
                 layerTableRecord.setIsOff(bIsOff);

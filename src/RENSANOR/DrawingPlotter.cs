@@ -258,7 +258,7 @@ namespace RENSANOR
 			var heightScale = (size.Height * 1.0f / (maxUV.V - minUV.V));
 			var scale = widthScale <= heightScale ? widthScale : heightScale;
 			Autodesk.Revit.DB.Transform objscale = Autodesk.Revit.DB.Transform.Identity;
-			objscale = objscale.ScaleBasis((double)scale);
+			objscale = objscale.ScaleBasis(scale);
 
 			var centerPoint = new Autodesk.Revit.DB.XYZ((minUV.U + maxUV.U) / 2.0, (minUV.V + maxUV.V) / 2.0, 0);
 			var translation = YC.Revit.Assist.RevitVersionFuncs.CreateTranslation(centerPoint);
@@ -398,7 +398,7 @@ namespace RENSANOR
 			{
 				endAng = endAng + (float)(2.0 * Math.PI);
 			}
-			float ang = (float)(endAng - startAng);
+			float ang = endAng - startAng;
 			startAng = (float)(startAng * 180 / Math.PI);
 			ang = (float)(ang * 180 / Math.PI);
 
