@@ -517,7 +517,7 @@ namespace DwgPreviewLib
             {
                 switch (e.KeyValue)
                 {
-                    case 27:
+                    case (int)Keys.Escape:
                         m_uiStatus = EUiStatus.eCancel;
                         break;
                     case 513:

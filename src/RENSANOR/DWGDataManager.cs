@@ -450,14 +450,14 @@ namespace RENSANOR
                 }
 
                 // 查找线型table
-                OdDbObjectId lineTableId1 = m_db.getLinetypeTableId();
-                OdDbLinetypeTable linetypeTable1 = lineTableId1.safeOpenObject(OpenMode.kForWrite) as OdDbLinetypeTable;
-                OdDbSymbolTableIterator ltIterator1 = linetypeTable1.newIterator();
-                for (ltIterator1.start(); false == ltIterator1.done(); ltIterator1.step())
+                OdDbObjectId lineTableId = m_db.getLinetypeTableId();
+                OdDbLinetypeTable linetypeTable = lineTableId.safeOpenObject(OpenMode.kForWrite) as OdDbLinetypeTable;
+                OdDbSymbolTableIterator ltIterator = linetypeTable.newIterator();
+                for (ltIterator.start(); false == ltIterator.done(); ltIterator.step())
                 {
                     // 每条线型，先获取它的拓展字典
                     OdDbLinetypeTableRecord linetypeTableRecord =
-                        ltIterator1.getRecordId().safeOpenObject() as OdDbLinetypeTableRecord;
+                        ltIterator.getRecordId().safeOpenObject() as OdDbLinetypeTableRecord;
 
                     // 获取字典
                     OdDbObjectId dictionaryId = linetypeTableRecord.extensionDictionary();

@@ -5,21 +5,21 @@ namespace RENSANOR
 {
 	public class LevelsDataSource
 	{
-		public bool IsEqual(LevelsDataSource ldc2)
+		public bool IsEqual(LevelsDataSource other)
 		{
-			if (Name.CompareTo(ldc2.Name) != 0)
+			if (Name.CompareTo(other.Name) != 0)
 				return false;
-			if (!MathUtility.IsEqual(Elevation, ldc2.Elevation, 0.001))
+			if (!MathUtility.IsEqual(Elevation, other.Elevation, 0.001))
 				return false;
-			if (LevelIDValue != ldc2.LevelIDValue)
+			if (LevelIDValue != other.LevelIDValue)
 				return false;
-			if (!MathUtility.IsEqual(LevelHeight, ldc2.LevelHeight, 0.001))
+			if (!MathUtility.IsEqual(LevelHeight, other.LevelHeight, 0.001))
 				return false;
-			if (Type.CompareTo(ldc2.Type) != 0)
+			if (Type.CompareTo(other.Type) != 0)
 				return false;
-			if (LevelTypeId != null && ldc2.LevelTypeId != null)
+			if (LevelTypeId != null && other.LevelTypeId != null)
 			{
-				if (LevelTypeId.IntegerValue != ldc2.LevelTypeId.IntegerValue)
+				if (LevelTypeId.IntegerValue != other.LevelTypeId.IntegerValue)
 					return false;
 			}
 			return true;
